@@ -1,0 +1,17 @@
+using System;
+
+namespace Trowl
+{
+    public delegate void AfterTrendsUpdateEventHandler(TrendEventArgs e);
+    public delegate void AfterUrlShortenEventHandler(object sender, EventArgs e);
+    public delegate void BeforeUrlShortenEventHandler(object sender, EventArgs e);
+    public delegate void DeleteMessageEventHandler(DeleteEventArgs e);
+    public delegate void NewDmEventHandler(TweetEventArgs e);
+    public delegate void NewEventEventHandler(TwitterEventEventArgs e);
+    public delegate void NewTweetEventHandler(TweetEventArgs e);
+    /// <summary>
+    /// Unlike the other handlers, this one passes the account that raised the error as the first
+    /// argument.
+    /// </summary>
+    public delegate void StreamErrorEventHandler(TwitterAccount source, StreamErrorEventArgs e);
+}
