@@ -14,4 +14,26 @@ namespace Trowl
     /// argument.
     /// </summary>
     public delegate void StreamErrorEventHandler(TwitterAccount source, StreamErrorEventArgs e);
+
+    public class TrendEventArgs : EventArgs
+    {
+        public TwitterTrends newTrends;
+    }
+
+    public class TweetEventArgs : EventArgs
+    {
+        public UserStatus NewTweetStatus;
+        public TrowlTwitterAccount SourceTwitterAccount;
+    }
+
+    public class DeleteEventArgs : EventArgs
+    {
+        public long deleted_id;
+    }
+
+    public class TwitterEventEventArgs : EventArgs
+    {
+        public json_event TwitterEvent;
+        public TrowlTwitterAccount SourceTwitterAccount;
+    }
 }

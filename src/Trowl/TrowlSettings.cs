@@ -18,6 +18,8 @@ using Growl.Connector;
 using Trowl.Properties;
 using MovablePython;
 
+using Application = System.Windows.Forms.Application;
+
 namespace Trowl {
     public partial class TrowlSettings : Form
     {

@@ -430,7 +430,7 @@ namespace Trowl
         {
             string output = "<account username='" + Username + "'>";
             output += "<Token>" + Token + "</Token>";
-            output += "<TokenSecret>" + EncDec.Encrypt(TokenSecret, "ENCRYPTION_KEY_PLACEHOLDER") + "</TokenSecret>";
+            output += "<TokenSecret>" + EncDec.Encrypt(TokenSecret, "SECRET_KEY_HERE_") + "</TokenSecret>";
             output += "<Id>" + AccountId + "</Id>";
             output += "<Avatar>" + AvatarUrl + "</Avatar>";
             output += "<LatestTweetId>" + LatestTweetId + "</LatestTweetId>";

@@ -38,6 +38,63 @@ namespace Trowl
         public string url;
     }
 
+    /// <summary>
+    /// The service limits from help/configuration; TwitterConnection applies them only when all
+    /// are positive.
+    /// </summary>
+    [DataContract]
+    public class configuration
+    {
+        [DataMember]
+        public int short_url_length;
+
+        [DataMember]
+        public int short_url_length_https;
+
+        [DataMember]
+        public int characters_reserved_per_media;
+
+        [DataMember]
+        public int max_media_per_upload;
+
+        [DataMember]
+        public long photo_size_limit;
+    }
+
+    /// <summary>
+    /// The answer of application/rate_limit_status; only the home timeline bucket is read.
+    /// </summary>
+    [DataContract]
+    public class rate_limit_details
+    {
+        [DataMember]
+        public rate_limit_resources resources;
+    }
+
+    [DataContract]
+    public class rate_limit_resources
+    {
+        [DataMember]
+        public rate_limit_statuses statuses;
+    }
+
+    [DataContract]
+    public class rate_limit_statuses
+    {
+        [DataMember(Name = "/statuses/home_timeline")]
+        public rate_limit home_timeline;
+    }
+
+    [DataContract]
+    public class rate_limit
+    {
+        [DataMember]
+        public int limit;
+
+        [DataMember]
+        public int remaining;
+    }
+
     public class StreamErrorEventArgs : EventArgs
     {
         public string Message;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 namespace Trowl
@@ -19,5 +20,34 @@ namespace Trowl
     {
         [DataMember]
         public status status;
+    }
+
+    /// <summary>
+    /// The first line of the user stream: the ids of everyone the account follows.
+    /// </summary>
+    [DataContract]
+    internal class json_friendlist
+    {
+        [DataMember]
+        public List<long> friends;
+    }
+
+    /// <summary>
+    /// A stream event such as "follow" or "favorite"; the JSON member "event" is a C# keyword, so
+    /// it is read into eventName.
+    /// </summary>
+    [DataContract]
+    public class json_event
+    {
+        [DataMember(Name = "event")]
+        public string eventName;
+        [DataMember]
+        public user source;
+        [DataMember]
+        public user target;
+        [DataMember]
+        public status target_object;
+        [DataMember]
+        public string created_at;
     }
 }

@@ -147,9 +147,37 @@ namespace Trowl
         [DataMember]
         public string text;
     }
+    /// <summary>
+    /// Answer of the search API; only the statuses are read.
+    /// </summary>
+    [DataContract]
+    public class search_result
+    {
+        [DataMember]
+        public List<status> statuses;
+    }
     #endregion
 
     #region TwitterUser Objects
+    /// <summary>
+    /// The id is kept as a string like the status ids; callers convert it with Convert.ToInt64.
+    /// </summary>
+    [DataContract]
+    public class user
+    {
+        [DataMember]
+        public string id;
+        [DataMember]
+        public string screen_name;
+        [DataMember]
+        public string name;
+        [DataMember]
+        public string profile_image_url;
+        [DataMember]
+        public int followers_count;
+        [DataMember]
+        public int friends_count;
+    }
     /// <summary>
     /// Cursors are kept as strings, like the status ids.
     /// </summary>
