@@ -994,7 +994,7 @@ namespace Trowl {
 
             if ( curLabel != null && curLabel.Tag != null ) {
                 TwitterTrends.Trend curTrend = (TwitterTrends.Trend)curLabel.Tag;
-                TrowlLoad.TwitterSearchList.Add( new TwitterSearchQuery( curTrend.QueryForSearch, 0 ) );
+                TrowlLoad.TwitterSearchList.Add( new TwitterSearchQuery( HttpUtility.UrlDecode( curTrend.QueryForSearch ), 0 ) );
 
                 this.RefreshSearchList();
             }
@@ -1066,7 +1066,7 @@ namespace Trowl {
             if ( SelectedAccount != null ) {
                 if ( comboMissedTweets.SelectedIndex == 0 ) {
                     SelectedAccount.ShowMissedTweets = true;
-                    SelectedAccount.ShowOnlyMissedMentions = false;
+                    SelectedAccount.ShowOnlyMissedMentions = SelectedAccount.UseTweetMarker = false;
                 }
                 else if ( comboMissedTweets.SelectedIndex == 1 ) {
                     SelectedAccount.ShowMissedTweets = SelectedAccount.ShowOnlyMissedMentions = true;

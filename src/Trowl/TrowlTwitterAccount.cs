@@ -93,6 +93,7 @@ namespace Trowl
             ShowMissedTweetsUnsilence = ta.ShowMissedTweetsUnsilence;
             CheckForDMCommunication = ta.CheckForDMCommunication;
             ShowRetweets = ta.ShowRetweets;
+            bgWatchTwitterStream = ta.bgWatchTwitterStream;
             ListsList = new List<TwitterList>(ta.ListsList);
         }
 
