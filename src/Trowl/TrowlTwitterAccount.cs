@@ -93,6 +93,7 @@ namespace Trowl
             ShowMissedTweetsUnsilence = ta.ShowMissedTweetsUnsilence;
             CheckForDMCommunication = ta.CheckForDMCommunication;
             ShowRetweets = ta.ShowRetweets;
+            bgWatchTwitterStream = ta.bgWatchTwitterStream;
             ListsList = new List<TwitterList>(ta.ListsList);
         }
 
@@ -430,7 +431,7 @@ namespace Trowl
         {
             string output = "<account username='" + Username + "'>";
             output += "<Token>" + Token + "</Token>";
-            output += "<TokenSecret>" + EncDec.Encrypt(TokenSecret, "ENCRYPTION_KEY_PLACEHOLDER") + "</TokenSecret>";
+            output += "<TokenSecret>" + EncDec.Encrypt(TokenSecret, "SECRET_KEY_HERE_") + "</TokenSecret>";
             output += "<Id>" + AccountId + "</Id>";
             output += "<Avatar>" + AvatarUrl + "</Avatar>";
             output += "<LatestTweetId>" + LatestTweetId + "</LatestTweetId>";
