@@ -59,6 +59,23 @@ namespace Trowl
             base.WndProc(ref m);
         }
 
+        /// <summary>
+        /// Mono's text box pastes Ctrl+V itself, without a WM_PASTE message, so there the paste
+        /// goes through WndProc first and is then made here; Windows' edit control sends WM_PASTE
+        /// on its own.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+        {
+            if (keyData == (Keys.Control | Keys.V) && Type.GetType("Mono.Runtime") != null)
+            {
+                Message paste = Message.Create(Handle, WM_PASTE, IntPtr.Zero, IntPtr.Zero);
+                WndProc(ref paste);
+                Paste();
+                return true;
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
+        }
+
         private String ShortenUrl(String sLongUrl)
         {
             string sData = null;
