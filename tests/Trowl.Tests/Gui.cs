@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -9,23 +10,44 @@ using Xunit;
 namespace Trowl.Tests
 {
     /// <summary>
-    /// Runs window code on its own STA thread, so a dialog left waiting fails the test instead of
-    /// hanging the run, and pumps messages until a condition holds.
+    /// Runs window code on one long-lived UI thread (Mono's WinForms posts to the thread that first
+    /// made a control), so that a dialog left waiting fails the test instead of hanging the run.
     /// </summary>
     static class Gui
     {
+        private static readonly Control ui = StartUiThread();
+
+        private static Control StartUiThread()
+        {
+            Control control = null;
+            using (ManualResetEvent ready = new ManualResetEvent(false))
+            {
+                Thread thread = new Thread(() =>
+                {
+                    control = new Control();
+                    control.CreateControl();
+                    ready.Set();
+                    Application.Run();
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+                ready.WaitOne();
+            }
+            return control;
+        }
+
         public static void Run(Action action, int timeoutMs = 60000)
         {
             Exception error = null;
-            Thread thread = new Thread(() =>
+            ManualResetEvent done = new ManualResetEvent(false);
+            ui.BeginInvoke((MethodInvoker)delegate
             {
                 try { action(); }
                 catch (Exception e) { error = e; }
+                finally { done.Set(); }
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            if (!thread.Join(timeoutMs))
+            if (!done.WaitOne(timeoutMs))
                 throw new TimeoutException("The window code did not finish; a dialog may be waiting.");
             if (error != null)
                 ExceptionDispatchInfo.Capture(error).Throw();
@@ -42,6 +64,27 @@ namespace Trowl.Tests
                 Thread.Sleep(20);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Acts once on the first visible window of the named type, from a timer, so it also runs
+        /// inside a modal dialog's message loop.
+        /// </summary>
+        public static void OnOpen(string typeName, Action<Form> act)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    if (form.GetType().Name == typeName && form.Visible && timer.Enabled)
+                    {
+                        timer.Stop();
+                        act(form);
+                    }
+                }
+            };
+            timer.Start();
         }
 
         public static T Private<T>(object target, string name)

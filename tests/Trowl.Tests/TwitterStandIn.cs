@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using Trowl.Properties;
+using Xunit;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -11,6 +15,11 @@ namespace Trowl.Tests
     /// Starts the Twitter stand-in (stubs/twitter/run.sh) with its example seed on a free port and
     /// sends this process's web requests through it, as http_proxy does for the program.
     /// </summary>
+    [CollectionDefinition("Twitter")]
+    public class TwitterCollection : ICollectionFixture<TwitterStandIn>
+    {
+    }
+
     public sealed class TwitterStandIn : IDisposable
     {
         public static readonly string Root = FindRoot();
@@ -52,9 +61,39 @@ namespace Trowl.Tests
             return new TwitterConnection { Token = m.Groups[1].Value, TokenSecret = m.Groups[2].Value };
         }
 
-        public static TrowlTwitterAccount Account(string user, long id)
+        public static TrowlTwitterAccount Account(string user, long id, params string[] friends)
         {
-            return new TrowlTwitterAccount(As(user), user, id, "http://pbs.twimg.com/profile_images/" + id + "/" + user + "_normal.png");
+            TrowlTwitterAccount account = new TrowlTwitterAccount(As(user), user, id, "http://pbs.twimg.com/profile_images/" + id + "/" + user + "_normal.png");
+            account.AddFriends(new List<string>(friends));
+            return account;
+        }
+
+        /// <summary>
+        /// Fresh settings holding the given account, and the program's login window made with
+        /// them and shown.
+        /// </summary>
+        public static TrowlLoad Start(TrowlTwitterAccount account)
+        {
+            Settings.Default.Reset();
+            Settings.Default.account_data = "<accounts>" + account.GenerateXml() + "</accounts>";
+            TrowlLoad load = new TrowlLoad();
+            load.Show();
+            Gui.PumpUntil(() => load.Visible);
+            return load;
+        }
+
+        public static void Login(TrowlLoad load)
+        {
+            Gui.Call(load, "btnLogin_Click", null, EventArgs.Empty);
+            // The stream's first line, the friends' ids, shows that it is connected.
+            Gui.PumpUntil(() => TrowlLoad.TwitterAccountList.All(a => Gui.Private<List<long>>(a, "FriendIds").Count > 0));
+        }
+
+        public static void LogOff(TrowlLoad load)
+        {
+            Gui.Call(load, "miLogOff_Click", null, EventArgs.Empty);
+            load.Dispose();
+            Settings.Default.Reset();
         }
 
         public void Dispose()

@@ -10,7 +10,8 @@ using Xunit;
 
 namespace Trowl.Tests
 {
-    public class TwitterTests : IClassFixture<TwitterStandIn>
+    [Collection("Twitter")]
+    public class TwitterTests
     {
         [Fact]
         public void PinFlow_GivesAnAuthorizedConnection()

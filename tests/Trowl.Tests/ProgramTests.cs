@@ -1,0 +1,143 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows.Forms;
+using Trowl.Properties;
+using Xunit;
+
+namespace Trowl.Tests
+{
+    [Collection("Twitter")]
+    public class ProgramTests
+    {
+        [Fact]
+        public void LoginWindow_AsksToAuthorizeAnAccountFirst()
+        {
+            Gui.Run(() =>
+            {
+                Settings.Default.Reset();
+                using (TrowlLoad load = new TrowlLoad())
+                {
+                    Assert.Equal("Trowl", load.Text);
+                    Assert.True(Gui.Private<Button>(load, "btnAuthorize").Enabled);
+                    Assert.False(Gui.Private<Button>(load, "btnLogin").Enabled);
+                    Assert.StartsWith("You have not yet authorized", Gui.Private<Label>(load, "lblOauthAccounts").Text);
+                    Assert.EndsWith("1.0.0", Gui.Private<Label>(load, "lblVersion").Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void Settings_AreThereAfterASaveAndReload()
+        {
+            string hotkey = Settings.Default.hotkey_keys;
+            Settings.Default.check_interval = 12;
+            Settings.Default.Save();
+            Settings.Default.Reload();
+            Assert.Equal(12, Settings.Default.check_interval);
+            Assert.Equal(hotkey, Settings.Default.hotkey_keys);
+            Settings.Default.Reset();
+        }
+
+        [Fact]
+        public void OldPassword_ShowsTheIntroAndIsForgotten()
+        {
+            Gui.Run(() =>
+            {
+                Settings.Default.Reset();
+                Settings.Default.password = "old";
+                bool shown = false;
+                Gui.OnOpen("IntroForm", intro => { shown = true; Gui.Private<Button>(intro, "btnOK").PerformClick(); });
+                using (TrowlLoad load = new TrowlLoad())
+                {
+                    load.Show();
+                    Assert.True(Gui.PumpUntil(() => shown && Settings.Default.password == ""));
+                }
+                Settings.Default.Reset();
+            });
+        }
+
+        [Fact]
+        public void GrowlNotRunning_LoginOffersToQuit()
+        {
+            Environment.SetEnvironmentVariable("GROWL_NOT_RUNNING", "1");
+            try
+            {
+                Gui.Run(() =>
+                {
+                    TrowlLoad load = TwitterStandIn.Start(TwitterStandIn.Account("alice", 101, "bob"));
+                    Gui.OnOpen("NoGrowl", dialog => Gui.Private<Button>(dialog, "btnQuit").PerformClick());
+                    Gui.Call(load, "btnLogin_Click", null, EventArgs.Empty);
+                    Assert.True(load.IsDisposed);
+                    Assert.False(TrowlLoad.TwitterAccountList.Single().IsStreamActive);
+                    Settings.Default.Reset();
+                });
+                Gui.Run(() =>
+                {
+                    TrowlLoad load = TwitterStandIn.Start(TwitterStandIn.Account("alice", 101, "bob"));
+                    Gui.OnOpen("NoGrowl", dialog => Gui.Private<Button>(dialog, "btnContinue").PerformClick());
+                    TwitterStandIn.Login(load);
+                    Assert.True(TrowlLoad.TwitterAccountList.Single().IsStreamActive);
+                    TwitterStandIn.LogOff(load);
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GROWL_NOT_RUNNING", null);
+            }
+        }
+
+        [Fact]
+        public void FriendsTweet_IsNotified_AndItsReplyButtonOpensAReplyToTheAuthor()
+        {
+            Gui.Run(() =>
+            {
+                TrowlLoad load = TwitterStandIn.Start(TwitterStandIn.Account("alice", 101, "bob", "carol"));
+                Settings.Default.use_idle = true;
+                TwitterStandIn.Login(load);
+                try
+                {
+                    string text = "lunch? " + Guid.NewGuid().ToString("N").Substring(0, 6);
+                    TwitterStandIn.Account("bob", 102).SendTweet(text, 0);
+
+                    Form notification = null;
+                    Assert.True(Gui.PumpUntil(() => (notification = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "bob" && f.Controls.Cast<Control>().Any(c => c.Text == text))) != null));
+
+                    string reply = null;
+                    Gui.OnOpen("NewTweet", compose => { reply = Gui.Private<TextBox>(compose, "txtTweet").Text; compose.Close(); });
+                    notification.Controls.OfType<Button>().Single(b => b.Text == "Reply").PerformClick();
+                    Assert.True(Gui.PumpUntil(() => reply != null));
+                    Assert.Equal("@bob ", reply);
+                }
+                finally
+                {
+                    TwitterStandIn.LogOff(load);
+                }
+            });
+        }
+
+        [Fact]
+        public void Hotkey_OpensTheComposeWindowWhileLoggedIn()
+        {
+            Gui.Run(() =>
+            {
+                TrowlLoad load = TwitterStandIn.Start(TwitterStandIn.Account("alice", 101, "bob"));
+                Settings.Default.use_hotkey = true;
+                Gui.Call(load, "SetHotkey");
+                TwitterStandIn.Login(load);
+                try
+                {
+                    bool opened = false;
+                    Gui.OnOpen("NewTweet", compose => { opened = true; compose.Close(); });
+                    Process.Start("xdotool", "key ctrl+shift+t").WaitForExit();
+                    Assert.True(Gui.PumpUntil(() => opened));
+                }
+                finally
+                {
+                    TwitterStandIn.LogOff(load);
+                    Gui.Call(load, "TrowlLoad_FormClosing", null, null);
+                }
+            });
+        }
+    }
+}
