@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using Xunit;
@@ -48,6 +49,19 @@ namespace Trowl.Tests
             headers.Set("Retry-After", "Wed, 21 Oct 2015 07:28:00 GMT");
             query.ProcessErrorHeaders(headers);
             Assert.InRange((query.NextQueryAt - DateTime.Now).TotalMinutes, 9, 10);
+        }
+
+        [Fact]
+        public void NotificationBacklog_IsDispatchedNewestFirst()
+        {
+            LSCollections.PriorityQueue queue = new LSCollections.PriorityQueue(new NotificationDateComparer());
+            foreach (string time in new[] { "2026-12-01 10:00", "2026-12-03 09:00", "2026-12-02 11:00" })
+            {
+                Growl.Connector.Notification n = new Growl.Connector.Notification("Trowl", "NEWTWEET", time.Substring(8, 2), "bob", time);
+                n.CustomTextAttributes.Add("ACTUALTIME", time);
+                queue.Enqueue(n);
+            }
+            Assert.Equal(new[] { "03", "02", "01" }, Enumerable.Range(0, 3).Select(i => ((Growl.Connector.Notification)queue.Dequeue()).ID));
         }
 
         [Fact]

@@ -1,0 +1,149 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Text.RegularExpressions;
+using System.Windows.Forms;
+using Trowl.Properties;
+using Xunit;
+
+namespace Trowl.Tests
+{
+    [Collection("Twitter")]
+    public class SettingsDialogTests
+    {
+        /// <summary>
+        /// The settings dialog over alice's account, once it has read her friends and lists.
+        /// </summary>
+        private static void WithSettings(Action<TrowlLoad, TrowlSettings> act, bool login = false)
+        {
+            Gui.Run(() =>
+            {
+                TrowlLoad load = TwitterStandIn.Start(TwitterStandIn.Account("alice", 101, "bob", "carol"));
+                if (login)
+                    TwitterStandIn.Login(load);
+                try
+                {
+                    using (TrowlSettings settings = new TrowlSettings())
+                    {
+                        settings.Show();
+                        Assert.True(Gui.PumpUntil(() => Gui.Private<Panel>(settings, "pnlAccountSettings").Enabled));
+                        act(load, settings);
+                    }
+                }
+                finally
+                {
+                    TwitterStandIn.LogOff(load);
+                }
+            });
+        }
+
+        [Fact]
+        public void MissedTweets_TweetsAndMentionsTurnsTweetMarkerOff()
+        {
+            WithSettings((load, settings) =>
+            {
+                TrowlTwitterAccount alice = TrowlLoad.TwitterAccountList.Single();
+                Gui.Private<CheckBox>(settings, "chkGrowlMissedTweets").Checked = true;
+                ComboBox missed = Gui.Private<ComboBox>(settings, "comboMissedTweets");
+                missed.SelectedIndex = 2;
+                Assert.True(alice.UseTweetMarker);
+                missed.SelectedIndex = 0;
+                Assert.True(alice.ShowMissedTweets);
+                Assert.False(alice.UseTweetMarker);
+                Assert.False(alice.ShowOnlyMissedMentions);
+            });
+        }
+
+        [Fact]
+        public void TrendAddedToTheSearches_IsThePlainQuery_AndFindsItsTweets()
+        {
+            WithSettings((load, settings) =>
+            {
+                TableLayoutPanel trends = Gui.Private<TableLayoutPanel>(settings, "pnlTrends");
+                Label coffee = trends.Controls.OfType<Label>().Single(l => l.Text == "#coffee");
+                ToolStripMenuItem add = Gui.Private<ToolStripMenuItem>(settings, "addToSearchListToolStripMenuItem");
+                add.Owner.Tag = coffee;
+                Gui.Call(settings, "addToSearchListToolStripMenuItem_Click", add, EventArgs.Empty);
+
+                TwitterSearchQuery query = TrowlLoad.TwitterSearchList.Last();
+                Assert.Equal("#coffee", query.QueryString);
+                Assert.NotEmpty(TrowlLoad.TwitterAccountList.Single().GetTwitterSearchResults(query));
+            });
+        }
+
+        [Fact]
+        public void AddedSearch_IsSavedAndPolled()
+        {
+            WithSettings((load, settings) =>
+            {
+                Gui.OnOpen("TrowlSettingsAddSearch", dialog =>
+                {
+                    Button ok = Gui.Private<Button>(dialog, "btnOK");
+                    TextBox search = Gui.Private<TextBox>(dialog, "txtSearch");
+                    search.Text = "   ";
+                    Assert.False(ok.Enabled);
+                    search.Text = "  lunch ";
+                    ok.PerformClick();
+                });
+                Gui.Call(settings, "btnAdd_Click", null, EventArgs.Empty);
+                TwitterSearchQuery query = TrowlLoad.TwitterSearchList.Single();
+                Assert.Equal("lunch", query.QueryString);
+
+                Gui.Call(load, "tmrTwitterCheck_Tick", null, null);
+                Assert.True(query.LastId > 0);
+                Assert.Equal("<searches><search lastid='" + query.LastId + "'>lunch</search></searches>", Settings.Default.searches);
+            }, login: true);
+        }
+
+        [Fact]
+        public void ListDetails_ShowTheMembersFromTwitter()
+        {
+            WithSettings((load, settings) =>
+            {
+                TwitterList list = Gui.Private<CheckedListBox>(settings, "lstListChecklist").Items.Cast<TwitterList>().Single();
+                using (ListMemberships details = new ListMemberships(list, TrowlLoad.TwitterAccountList.Single()))
+                {
+                    details.Show();
+                    ListBox members = Gui.Private<ListBox>(details, "lstMembers");
+                    Assert.True(Gui.PumpUntil(() => members.Items.Count > 0));
+                    Assert.Equal(new[] { "bob (Bob Example)", "carol (Carol Example)" }, members.Items.Cast<TwitterUser>().Select(u => u.ToString()));
+                    Assert.Equal("2 members", Gui.Private<Label>(details, "lblStatus").Text);
+                }
+            });
+        }
+
+        [Fact]
+        public void HotkeyBox_ShowsTheStoredCombination()
+        {
+            WithSettings((load, settings) => Assert.Equal("Control,Shift+t", Gui.Private<TextBox>(settings, "txtHotkey").Text));
+        }
+
+        [Fact]
+        public void ReauthorizedAccount_WithAnOpenStream_CanLogOff()
+        {
+            WithSettings((load, settings) =>
+            {
+                Gui.OnOpen("AuthorizeAccount", dialog =>
+                {
+                    string link = Gui.Private<LinkLabel>(dialog, "lnkTwitterAuthorize").Text;
+                    WebClient browser = new WebClient();
+                    browser.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                    string page = browser.UploadString(link.Substring(0, link.IndexOf('?')), link.Substring(link.IndexOf('?') + 1) + "&screen_name=alice");
+                    TextBox pin = Gui.Private<TextBox>(dialog, "txtPIN");
+                    pin.Enabled = true;
+                    pin.Text = Regex.Match(page, "id=\"pin\">(\\d+)<").Groups[1].Value;
+                    Gui.Private<Button>(dialog, "btnAuthorize").PerformClick();
+                });
+                TrowlTwitterAccount before = TrowlLoad.TwitterAccountList.Single();
+                Gui.Call(settings, "btnAddAccount_Click", null, EventArgs.Empty);
+
+                TrowlTwitterAccount after = TrowlLoad.TwitterAccountList.Single();
+                Assert.NotSame(before, after);
+                Assert.True(after.IsStreamActive);
+                Gui.Call(load, "miLogOff_Click", null, EventArgs.Empty);
+                Assert.True(Gui.PumpUntil(() => !after.IsStreamActive, 30000));
+            }, login: true);
+        }
+    }
+}
