@@ -691,6 +691,7 @@ class Proxy(BaseHTTPRequestHandler):
             token, secret = secrets.token_hex(16), secrets.token_hex(20)
             if path == "/oauth/request_token":
                 S.request_tokens[token] = {"secret": secret, "user": None, "pin": None}
+                print("authorize at https://api.twitter.com/oauth/authorize?oauth_token=%s" % token, flush=True)
                 return self.reply(200, "oauth_token=%s&oauth_token_secret=%s&oauth_callback_confirmed=true" % (token, secret), "text/html; charset=utf-8")
             rt = S.request_tokens[o["oauth_token"]]
             if not rt["pin"] or (o.get("oauth_verifier") or p.get("oauth_verifier")) != rt["pin"]:
