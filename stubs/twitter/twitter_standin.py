@@ -549,7 +549,9 @@ def make_ca():
     os.makedirs(CA_DIR, exist_ok=True)
     ca_crt, ca_key, host_key = (os.path.join(CA_DIR, n) for n in ("ca.crt", "ca.key", "host.key"))
     if not os.path.exists(ca_crt):
-        openssl("req", "-x509", "-newkey", "rsa:2048", "-nodes", "-sha256", "-days", "3650", "-subj", "/CN=Twitter stand-in CA",
+        # Each CA gets a name of its own: cert-sync files a CA under a hash of its name, and would
+        # drop a new CA named like the one it replaces.
+        openssl("req", "-x509", "-newkey", "rsa:2048", "-nodes", "-sha256", "-days", "3650", "-subj", "/CN=Twitter stand-in CA " + secrets.token_hex(4),
                 "-keyout", ca_key, "-out", ca_crt, "-addext", "keyUsage=critical,keyCertSign,cRLSign")
     if not os.path.exists(host_key):
         openssl("genrsa", "-out", host_key, "2048")
