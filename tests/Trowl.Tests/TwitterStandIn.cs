@@ -1,25 +1,25 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using Trowl.Properties;
-using Xunit;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using Trowl.Properties;
+using Xunit;
 
 namespace Trowl.Tests
 {
-    /// <summary>
-    /// Starts the Twitter stand-in (stubs/twitter/run.sh) with its example seed on a free port and
-    /// sends this process's web requests through it, as http_proxy does for the program.
-    /// </summary>
     [CollectionDefinition("Twitter")]
     public class TwitterCollection : ICollectionFixture<TwitterStandIn>
     {
     }
 
+    /// <summary>
+    /// Starts the Twitter stand-in (stubs/twitter/run.sh) with its example seed on a free port and
+    /// sends this process's web requests through it, as http_proxy does for the program.
+    /// </summary>
     public sealed class TwitterStandIn : IDisposable
     {
         public static readonly string Root = FindRoot();
