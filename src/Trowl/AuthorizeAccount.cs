@@ -386,8 +386,8 @@ namespace Trowl
                         Stream s = r.GetResponseStream();
                         Bitmap b = new Bitmap(s);
 
-                        b.Save(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) +
-                                    "\\Trowl\\ImageCache\\" + Id.ToString() + ".png");
+                        b.Save(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
+                                    "Trowl", "ImageCache", Id.ToString() + ".png"));
 
                         b.Dispose();
                         s.Close();

@@ -79,7 +79,7 @@ namespace Trowl
 
         private static BackgroundWorker bwNotificationDispatch = new BackgroundWorker();
 
-        public static string LocalAppDataLocation = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\Trowl";
+        public static string LocalAppDataLocation = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Trowl");
 
         #region Queue Items
         private PriorityQueue TweetNotificationQueue;
@@ -804,8 +804,8 @@ namespace Trowl
             }
 
             if (accountID > 0)
-                if (File.Exists(LocalAppDataLocation + @"\ImageCache\" + accountID + ".png"))
-                    return new Bitmap(LocalAppDataLocation + @"\ImageCache\" + accountID + ".png");
+                if (File.Exists(Path.Combine(LocalAppDataLocation, "ImageCache", accountID + ".png")))
+                    return new Bitmap(Path.Combine(LocalAppDataLocation, "ImageCache", accountID + ".png"));
 
             return new Bitmap(DEFAULT_AVATAR);
         }
@@ -1468,13 +1468,13 @@ namespace Trowl
                         if (ta.AccountId != userId) ta.AccountId = userId;
                         // The cached avatar is fetched again when the URL changes or the file is
                         // missing. Its name is the account ID, so an ID of 0 skips it.
-                        if (ta.AvatarUrl != avatarUrl || !File.Exists(LocalAppDataLocation + "\\ImageCache\\" + ta.AccountId + ".png"))
+                        if (ta.AvatarUrl != avatarUrl || !File.Exists(Path.Combine(LocalAppDataLocation, "ImageCache", ta.AccountId + ".png")))
                         {
                             ta.AvatarUrl = avatarUrl;
                             if (ta.AccountId > 0 && ta.AvatarUrl != String.Empty)
                             {
                                 Bitmap remoteImage = TwitterAccount.RetrieveRemoteImage(ta.AvatarUrl);
-                                remoteImage.Save(LocalAppDataLocation + "\\ImageCache\\" + ta.AccountId + ".png");
+                                remoteImage.Save(Path.Combine(LocalAppDataLocation, "ImageCache", ta.AccountId + ".png"));
                                 remoteImage.Dispose();
                             }
                         }
@@ -3243,7 +3243,7 @@ namespace Trowl
 
             foreach (TrowlTwitterAccount TwitterAccount in TwitterAccounts)
             {
-                string filePath = LocalAppDataLocation + "\\ImageCache\\" + TwitterAccount.AccountId + ".png";
+                string filePath = Path.Combine(LocalAppDataLocation, "ImageCache", TwitterAccount.AccountId + ".png");
 
                 PictureBox pbAccount = new PictureBox();
                 pbAccount.InitialImage = null;

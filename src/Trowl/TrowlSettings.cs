@@ -256,6 +256,15 @@ namespace Trowl {
         {
             ArrayList CachedLists = (ArrayList)e.Result;
 
+            // Remove Account clears the selection while a fetch may run. With no account there is
+            // nothing to fill, and only the disabling is undone.
+            if ( SelectedAccount == null ) {
+                pictureBox1.Visible = false;
+                btnSave.Enabled = true;
+                lstAccounts.Enabled = true;
+                return;
+            }
+
             // This copy starts with every saved friend, and each name the server still returns is
             // struck off. What is left is removed from the account. Saved {a,b,c} with server
             // {a,c} removes b.
@@ -523,8 +532,8 @@ namespace Trowl {
                 Image icon;
                 // Avatars are read from LocalApplicationData\Trowl\ImageCache\<AccountId>.png. An
                 // id of 0 or less, or a missing file, uses the default avatar.
-                if ( ta.AccountId > 0 && File.Exists( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ) + "\\Trowl\\ImageCache\\" + ta.AccountId.ToString() + ".png" ) ) {
-                    icon = new Bitmap( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ) + "\\Trowl\\ImageCache\\" + ta.AccountId.ToString() + ".png" );
+                if ( ta.AccountId > 0 && File.Exists( Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), "Trowl", "ImageCache", ta.AccountId.ToString() + ".png" ) ) ) {
+                    icon = new Bitmap( Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), "Trowl", "ImageCache", ta.AccountId.ToString() + ".png" ) );
                 }
                 else {
                     icon = new Bitmap( TrowlLoad.DEFAULT_AVATAR );
@@ -671,6 +680,10 @@ namespace Trowl {
                 }
 
                 ((CurrencyManager)lstAccounts.BindingContext[lstAccounts.DataSource]).Refresh();
+                // Under Mono the refresh drops the selection without raising SelectedIndexChanged,
+                // while a fetch it started is running; this selects the current account again, as
+                // Windows keeps it. Remove Account does the same.
+                lstAccounts.SelectedIndex = lstAccounts.BindingContext[lstAccounts.DataSource].Position;
             }
         }
 
@@ -733,6 +746,7 @@ namespace Trowl {
 
                     TwitterAccounts.Remove( SelectedAccount );
                     ((CurrencyManager)lstAccounts.BindingContext[lstAccounts.DataSource]).Refresh();
+                    lstAccounts.SelectedIndex = lstAccounts.BindingContext[lstAccounts.DataSource].Position;
                     // Clearing the selection raises SelectedIndexChanged with no account, which
                     // shows the overlay.
                     lstAccounts.ClearSelected();

@@ -67,17 +67,17 @@ namespace Trowl.Tests
         }
 
         /// <summary>
-        /// Acts once on the first visible window of the named type, from a timer, so it also runs
-        /// inside a modal dialog's message loop.
+        /// Acts once on the first visible window of the named type that is ready, from a timer, so
+        /// it also runs inside a modal dialog's message loop.
         /// </summary>
-        public static void OnOpen(string typeName, Action<Form> act)
+        public static void OnOpen(string typeName, Action<Form> act, Func<Form, bool> ready = null)
         {
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += (sender, e) =>
             {
                 foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                 {
-                    if (form.GetType().Name == typeName && form.Visible && timer.Enabled)
+                    if (form.GetType().Name == typeName && form.Visible && (ready == null || ready(form)) && timer.Enabled)
                     {
                         timer.Stop();
                         act(form);

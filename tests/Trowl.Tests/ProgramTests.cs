@@ -1,6 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Drawing;
+using System.IO;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using Trowl.Properties;
 using Xunit;
@@ -24,6 +27,37 @@ namespace Trowl.Tests
                     Assert.StartsWith("You have not yet authorized", Gui.Private<Label>(load, "lblOauthAccounts").Text);
                     Assert.EndsWith("1.0.0", Gui.Private<Label>(load, "lblVersion").Text);
                 }
+            });
+        }
+
+        [Fact]
+        public void LoginWindow_AfterAuthorizing_ShowsTheCachedAvatar()
+        {
+            Gui.Run(() =>
+            {
+                Settings.Default.Reset();
+                string cached = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Trowl", "ImageCache", "102.png");
+                File.Delete(cached);
+                using (TrowlLoad load = new TrowlLoad())
+                {
+                    load.Show();
+                    TwitterStandIn.AuthorizeWhenAsked("bob");
+                    Gui.OnOpen("TrowlSettings", settings =>
+                    {
+                        Gui.PumpUntil(() => Gui.Private<Panel>(settings, "pnlAccountSettings").Enabled);
+                        Gui.Private<Button>(settings, "btnCancel").PerformClick();
+                    });
+                    Gui.Call(load, "btnAuthorize_Click", null, EventArgs.Empty);
+
+                    PictureBox shown = Gui.Private<TableLayoutPanel>(load, "pnlAvatarLayout").Controls.OfType<PictureBox>().Single();
+                    Assert.True(Gui.PumpUntil(() => shown.Image != null));
+                    using (Bitmap avatar = new Bitmap(new WebClient().OpenRead("http://pbs.twimg.com/profile_images/102/bob_normal.png")))
+                    {
+                        Assert.Equal(avatar.GetPixel(8, 8), ((Bitmap)shown.Image).GetPixel(8, 8));
+                        Assert.Equal(avatar.GetPixel(8, 8), new Bitmap(cached).GetPixel(8, 8));
+                    }
+                }
+                Settings.Default.Reset();
             });
         }
 

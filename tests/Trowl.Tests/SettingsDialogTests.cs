@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using Trowl.Properties;
 using Xunit;
@@ -120,21 +118,35 @@ namespace Trowl.Tests
         }
 
         [Fact]
+        public void AddedAccount_CanBeSelected_LoadsItsFriends_AndCanBeRemoved()
+        {
+            WithSettings((load, settings) =>
+            {
+                TwitterStandIn.AuthorizeWhenAsked("carol");
+                Gui.Call(settings, "btnAddAccount_Click", null, EventArgs.Empty);
+
+                ListBox accounts = Gui.Private<ListBox>(settings, "lstAccounts");
+                Assert.True(Gui.PumpUntil(() => accounts.Enabled, 5000));
+                accounts.SelectedIndex = 1;
+                CheckedListBox friends = Gui.Private<CheckedListBox>(settings, "lstFriendChecklist");
+                Assert.True(Gui.PumpUntil(() => accounts.Enabled && friends.Items.Count > 0));
+                Assert.Equal("carol", TrowlLoad.TwitterAccountList[1].Username);
+                Assert.Equal(new[] { "alice" }, friends.Items.Cast<TwitterUser>().Select(u => u.UserName));
+
+                Gui.OnOpen("MessageBoxForm", question => question.Controls.OfType<Button>().Single(b => b.Text == "Yes").PerformClick());
+                Gui.Call(settings, "btnRemoveAccount_Click", null, EventArgs.Empty);
+                Assert.True(Gui.PumpUntil(() => accounts.Enabled, 5000));
+                Assert.Equal("alice", TrowlLoad.TwitterAccountList.Single().Username);
+                Assert.True(Gui.Private<Button>(settings, "btnSave").Enabled);
+            });
+        }
+
+        [Fact]
         public void ReauthorizedAccount_WithAnOpenStream_CanLogOff()
         {
             WithSettings((load, settings) =>
             {
-                Gui.OnOpen("AuthorizeAccount", dialog =>
-                {
-                    string link = Gui.Private<LinkLabel>(dialog, "lnkTwitterAuthorize").Text;
-                    WebClient browser = new WebClient();
-                    browser.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
-                    string page = browser.UploadString(link.Substring(0, link.IndexOf('?')), link.Substring(link.IndexOf('?') + 1) + "&screen_name=alice");
-                    TextBox pin = Gui.Private<TextBox>(dialog, "txtPIN");
-                    pin.Enabled = true;
-                    pin.Text = Regex.Match(page, "id=\"pin\">(\\d+)<").Groups[1].Value;
-                    Gui.Private<Button>(dialog, "btnAuthorize").PerformClick();
-                });
+                TwitterStandIn.AuthorizeWhenAsked("alice");
                 TrowlTwitterAccount before = TrowlLoad.TwitterAccountList.Single();
                 Gui.Call(settings, "btnAddAccount_Click", null, EventArgs.Empty);
 

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using Trowl.Properties;
 using Xunit;
 
@@ -87,6 +88,24 @@ namespace Trowl.Tests
             Gui.Call(load, "btnLogin_Click", null, EventArgs.Empty);
             // The stream's first line, the friends' ids, shows that it is connected.
             Gui.PumpUntil(() => TrowlLoad.TwitterAccountList.All(a => Gui.Private<List<long>>(a, "FriendIds").Count > 0));
+        }
+
+        /// <summary>
+        /// Goes through the PIN flow for the user once the AuthorizeAccount dialog shows its link.
+        /// </summary>
+        public static void AuthorizeWhenAsked(string user)
+        {
+            Gui.OnOpen("AuthorizeAccount", dialog =>
+            {
+                string link = Gui.Private<LinkLabel>(dialog, "lnkTwitterAuthorize").Text;
+                WebClient browser = new WebClient();
+                browser.Headers[HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                string page = browser.UploadString(link.Substring(0, link.IndexOf('?')), link.Substring(link.IndexOf('?') + 1) + "&screen_name=" + user);
+                TextBox pin = Gui.Private<TextBox>(dialog, "txtPIN");
+                pin.Enabled = true;
+                pin.Text = Regex.Match(page, "id=\"pin\">(\\d+)<").Groups[1].Value;
+                Gui.Private<Button>(dialog, "btnAuthorize").PerformClick();
+            }, dialog => Gui.Private<LinkLabel>(dialog, "lnkTwitterAuthorize").Visible);
         }
 
         public static void LogOff(TrowlLoad load)
