@@ -80,7 +80,16 @@ namespace Growl.Connector
                 bottom += 24 + 8;
 
             ClientSize = new Size(WindowWidth, bottom);
-            AddClickable(this);
+            // While another form is modal, Mono's WinForms disables this one and hands it the
+            // clicks on its controls too, so those go on to the control under the pointer.
+            MouseClick += (sender, e) =>
+            {
+                Control child = GetChildAtPoint(e.Location);
+                if (child != null)
+                    InvokeOnClick(child, EventArgs.Empty);
+                else
+                    Finish(null, CallbackResult.CLICK);
+            };
 
             if (!notification.Sticky)
             {
@@ -116,8 +125,7 @@ namespace Growl.Connector
         private void AddClickable(Control control)
         {
             control.Click += (sender, e) => Finish(null, CallbackResult.CLICK);
-            if (control != this)
-                Controls.Add(control);
+            Controls.Add(control);
         }
 
         private void Finish(string choice, CallbackResult how)
@@ -127,7 +135,10 @@ namespace Growl.Connector
             finished = true;
             timer.Stop();
             timer.Dispose();
-            Close();
+            // Mono's WinForms ignores Close while another form is modal, so the window is hidden
+            // and disposed instead.
+            Hide();
+            BeginInvoke((MethodInvoker)Dispose);
             if (Finished != null)
                 Finished(choice, how);
         }
