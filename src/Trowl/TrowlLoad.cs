@@ -166,6 +166,8 @@ namespace Trowl
             if (disposing && (components != null))
             {
                 components.Dispose();
+                // Mono's NotifyIcon(IContainer) does not add the icon to components.
+                notifyTrowl.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -359,7 +359,7 @@ namespace Trowl
             }
         }
         /// <summary>
-        /// This only requests cancellation. The worker checks for it between reads and after each
+        /// This only requests cancellation. The worker checks for it between reads and during each
         /// retry wait.
         /// </summary>
         public void CloseUserStream()
@@ -451,7 +451,8 @@ namespace Trowl
                     finally
                     {
                         // This block also runs when the inner loop exits through cancellation, so
-                        // cancelling still logs, closes the connection and sleeps once.
+                        // cancelling still logs and closes the connection. The waits end early
+                        // once cancellation is requested.
                         String strLog = "USER STREAM ERROR: " + strErr;
                         TrowlLoad.WriteToLog(strLog);
                         // The pause is set only when someone listens for AfterStreamError. It is
@@ -463,7 +464,8 @@ namespace Trowl
                         }
                         twitter.CloseUserStream();
                         TrowlLoad.WriteToLog("User Stream Waiting: " + sleep);
-                        Thread.Sleep(sleep);
+                        for (int slept = 0; slept < sleep && !bgTwitterStream.CancellationPending; slept += 250)
+                            Thread.Sleep(250);
                         if (!bgTwitterStream.CancellationPending)
                         {
                             // AfterStreamError is raised on the worker thread, after the sleep.
@@ -473,9 +475,9 @@ namespace Trowl
                             e2.Message = strErr;
                             OnAfterStreamError(this, e2);
                         }
-                        // Cancellation is not checked here. While paused, only ResumeStream or
-                        // ResumeTwitterStream lets the worker continue or notice a cancel request.
-                        while (errorStreamPaused)
+                        // While paused, only ResumeStream or ResumeTwitterStream lets the worker
+                        // continue; a cancel request ends the wait.
+                        while (errorStreamPaused && !bgTwitterStream.CancellationPending)
                         {
                             Thread.Sleep(250); //loop until the user decides to resume the stream
                         }
@@ -485,7 +487,8 @@ namespace Trowl
             catch (Exception ex)
             {
                 TrowlLoad.WriteToLog("USER STREAM ERROR: " + ex.Message + "; Waiting: " + sleep);
-                Thread.Sleep(sleep);
+                for (int slept = 0; slept < sleep && !bgTwitterStream.CancellationPending; slept += 250)
+                    Thread.Sleep(250);
             }
         }
 

@@ -72,6 +72,20 @@ namespace Trowl.Tests
         }
 
         [Fact]
+        public void RefusedUserStream_StopsSoonAfterItIsClosed()
+        {
+            TwitterConnection connection = TwitterStandIn.As("alice");
+            connection.TokenSecret = "wrong";
+            TrowlTwitterAccount account = new TrowlTwitterAccount(connection, "alice", 101, "");
+            account.OpenUserStream();
+            // The stream is refused at once, and the worker then waits 10 s before it tries again.
+            Thread.Sleep(2000);
+            account.CloseUserStream();
+            Thread.Sleep(2000);
+            Assert.False(account.IsStreamActive);
+        }
+
+        [Fact]
         public void TweetMarker_UpdateReachesTheServiceAndIsReadBack()
         {
             TwitterConnection writer = TwitterStandIn.As("carol");
