@@ -386,8 +386,7 @@ namespace Trowl
                         Stream s = r.GetResponseStream();
                         Bitmap b = new Bitmap(s);
 
-                        b.Save(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                                    "Trowl", "ImageCache", Id.ToString() + ".png"));
+                        b.Save(Path.Combine(TrowlLoad.LocalAppDataLocation, "ImageCache", Id.ToString() + ".png"));
 
                         b.Dispose();
                         s.Close();

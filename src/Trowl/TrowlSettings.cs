@@ -532,8 +532,8 @@ namespace Trowl {
                 Image icon;
                 // Avatars are read from LocalApplicationData\Trowl\ImageCache\<AccountId>.png. An
                 // id of 0 or less, or a missing file, uses the default avatar.
-                if ( ta.AccountId > 0 && File.Exists( Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), "Trowl", "ImageCache", ta.AccountId.ToString() + ".png" ) ) ) {
-                    icon = new Bitmap( Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), "Trowl", "ImageCache", ta.AccountId.ToString() + ".png" ) );
+                if ( ta.AccountId > 0 && File.Exists( Path.Combine( TrowlLoad.LocalAppDataLocation, "ImageCache", ta.AccountId.ToString() + ".png" ) ) ) {
+                    icon = new Bitmap( Path.Combine( TrowlLoad.LocalAppDataLocation, "ImageCache", ta.AccountId.ToString() + ".png" ) );
                 }
                 else {
                     icon = new Bitmap( TrowlLoad.DEFAULT_AVATAR );

@@ -464,8 +464,7 @@ namespace Trowl
                         }
                         twitter.CloseUserStream();
                         TrowlLoad.WriteToLog("User Stream Waiting: " + sleep);
-                        for (int slept = 0; slept < sleep && !bgTwitterStream.CancellationPending; slept += 250)
-                            Thread.Sleep(250);
+                        SleepUnlessCancelled(sleep);
                         if (!bgTwitterStream.CancellationPending)
                         {
                             // AfterStreamError is raised on the worker thread, after the sleep.
@@ -487,9 +486,17 @@ namespace Trowl
             catch (Exception ex)
             {
                 TrowlLoad.WriteToLog("USER STREAM ERROR: " + ex.Message + "; Waiting: " + sleep);
-                for (int slept = 0; slept < sleep && !bgTwitterStream.CancellationPending; slept += 250)
-                    Thread.Sleep(250);
+                SleepUnlessCancelled(sleep);
             }
+        }
+
+        /// <summary>
+        /// Sleeps in 250 ms steps, ending early once the stream worker is asked to cancel.
+        /// </summary>
+        private void SleepUnlessCancelled(int milliseconds)
+        {
+            for (int slept = 0; slept < milliseconds && !bgTwitterStream.CancellationPending; slept += 250)
+                Thread.Sleep(250);
         }
 
         public void ResumeTwitterStream()
