@@ -339,8 +339,9 @@ namespace Trowl
                 picStatusSpinner.Visible = true;
                 Application.DoEvents();
 
-                //Set background worker to authorize and get user details
-                bwAuthorizer.RunWorkerAsync();
+                //Set background worker to authorize and get user details; the PIN is read here, on
+                //the thread that owns the text box
+                bwAuthorizer.RunWorkerAsync(txtPIN.Text.Trim());
             }
             private void btnCancel_Click(object sender, EventArgs e)
             {
@@ -356,7 +357,7 @@ namespace Trowl
                     //Authorize
                     if (!Twitter.IsAuthorized)
                     {
-                        Twitter.AuthorizeTwitterAccount(txtPIN.Text.Trim());
+                        Twitter.AuthorizeTwitterAccount((string)e.Argument);
                     }
                 }
                 catch { }
@@ -382,16 +383,12 @@ namespace Trowl
                     if ((Id > 0) && (AvatarUrl != String.Empty))
                     {
                         WebRequest w = WebRequest.Create(AvatarUrl);
-                        WebResponse r = w.GetResponse();
-                        Stream s = r.GetResponseStream();
-                        Bitmap b = new Bitmap(s);
-
-                        b.Save(Path.Combine(TrowlLoad.LocalAppDataLocation, "ImageCache", Id.ToString() + ".png"));
-
-                        b.Dispose();
-                        s.Close();
-                        s.Dispose();
-                        r.Close();
+                        using (WebResponse r = w.GetResponse())
+                        using (Stream s = r.GetResponseStream())
+                        using (Bitmap b = new Bitmap(s))
+                        {
+                            b.Save(Path.Combine(TrowlLoad.LocalAppDataLocation, "ImageCache", Id.ToString() + ".png"));
+                        }
                     }
                 }
                 catch { }

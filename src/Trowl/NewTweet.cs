@@ -70,7 +70,7 @@ namespace Trowl
                 TweetType = task;
                 // For a retweet, the retweeter's name is kept so a reply can mention them, and the
                 // inner status becomes the source.
-                if (tweetSource.RetweetedUserStatus != null)
+                if (tweetSource != null && tweetSource.RetweetedUserStatus != null)
                 {
                     SourceTweetRetweetedBy = tweetSource.UserName;
                     SourceTweet = tweetSource.RetweetedUserStatus;
@@ -80,7 +80,7 @@ namespace Trowl
 
                 // Sending is tied to the account the source arrived on, and the account box is
                 // locked.
-                if (SourceTweet.SourceAccount != "")
+                if (SourceTweet != null && SourceTweet.SourceAccount != "")
                 {
                     SelectAccount(SourceTweet.SourceAccount);
                     this.tscbAccount.Enabled = false;
@@ -443,21 +443,23 @@ namespace Trowl
         public static Bitmap ResizeImageByAspect(Bitmap source, int targetWidth, int targetHeight)
         {
             double ratio;
-            int newWidth = targetWidth;
-            int newHeight = targetHeight;
+            int newWidth = source.Width;
+            int newHeight = source.Height;
 
-            // Height is checked first. Example: 200x400 into 100x100 gives ratio 0.25 and 50x100;
-            // 400x80 takes the width branch and gives 100x20.
+            // Height is checked first, then the width that results. Example: 200x400 into 100x100
+            // gives ratio 0.25 and 50x100; 400x80 takes the width branch and gives 100x20; 800x200
+            // gives 400x100 and then 100x25; 50x40 stays as it is.
             if (source.Height > targetHeight)
             {
+                newHeight = targetHeight;
                 ratio = Convert.ToDouble(targetHeight) / Convert.ToDouble(source.Height);
                 newWidth = Convert.ToInt32(source.Width * ratio);
             }
-            else if (source.Width > targetWidth)
+            if (newWidth > targetWidth)
             {
+                ratio = Convert.ToDouble(targetWidth) / Convert.ToDouble(newWidth);
                 newWidth = targetWidth;
-                ratio = Convert.ToDouble(targetWidth) / Convert.ToDouble(source.Width);
-                newHeight = Convert.ToInt32(source.Height * ratio);
+                newHeight = Convert.ToInt32(newHeight * ratio);
             }
 
             //Now we resize it
@@ -839,6 +841,9 @@ namespace Trowl
             {
                 CancelButton = btnCancel;
                 lstUsernames.TopIndex = 0;
+                // However the list closed (Escape, a click, another "@"), the next one starts a
+                // new prefix.
+                typed = "";
             }
         }
 

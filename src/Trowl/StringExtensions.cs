@@ -39,18 +39,20 @@ namespace Trowl
                 return result;
             } 
 
-            // Fallback expects at least six space-separated parts, with the year in the sixth.
+            // Fallback expects at least six space-separated parts: the year is in the sixth, or in
+            // the fifth before "GMT", or, in the comma form, in the fourth, after the day and month.
             // Fewer parts throw IndexOutOfRangeException, not FormatException. A null date passes
             // the first attempt and throws NullReferenceException here. Example: "Sun Jun 29
-            // 00:16:26 +0000 2008" becomes "Sun Jun 29 2008 00:16:26 GMT", dropping the offset and
-            // reading the time as UTC.
+            // 00:16:26 UTC 2008" and "Sun, 29 Jun 2008 00:16:26 +0000" become "Sun Jun 29 2008
+            // 00:16:26 GMT", dropping the offset and reading the time as UTC.
             string[] blocks = date.Split(' ');
+            bool dayFirst = blocks[0].EndsWith(",");
             string new_date = string.Format("{0} {1} {2} {3} {4} GMT",
-                blocks[0], // Day of week
-                blocks[1], // Month
-                blocks[2], // Day
-                blocks[5], // Year
-                blocks[3]  // time
+                blocks[0].TrimEnd(','), // Day of week
+                blocks[dayFirst ? 2 : 1], // Month
+                blocks[dayFirst ? 1 : 2], // Day
+                blocks[dayFirst ? 3 : (blocks[5] == "GMT" ? 4 : 5)], // Year
+                blocks[dayFirst ? 4 : 3]  // time
                 );
 
             if (DateTime.TryParseExact(new_date,

@@ -902,8 +902,11 @@ namespace Trowl
                 // that ID again later.
                 Int64 uniqueID = Convert.ToInt64(callbackContext.NotificationID);
                 
-                if (TweetsNotified.TryGetValue(uniqueID, out TwitterInfo))
-                    TweetsNotified.Remove(uniqueID);
+                lock (TweetsNotified)
+                {
+                    if (TweetsNotified.TryGetValue(uniqueID, out TwitterInfo))
+                        TweetsNotified.Remove(uniqueID);
+                }
 
                 if (TwitterInfo != null)
                 {
@@ -1068,7 +1071,12 @@ namespace Trowl
                             else if (notifyType == TrowlNotificationTypes.NewTweet && Properties.Settings.Default.multi_account_new_tweet)
                                 notifyType = TrowlNotificationTypes.NewTweet + ti.SourceAccount;
 
-                            TweetNotificationQueue.Enqueue(CreateNotification(ti, notifyType));
+                            // The dispatch thread dequeues under the queue's own lock.
+                            Notification n = CreateNotification(ti, notifyType);
+                            lock (TweetNotificationQueue)
+                            {
+                                TweetNotificationQueue.Enqueue(n);
+                            }
                         }
 
                         TweetsNotified.Add(ti.OriginalTweetID, ti);
@@ -2651,7 +2659,11 @@ namespace Trowl
                 {
                     if (FlagAsSpam(newStatus))
                     {
-                        TweetNotificationQueue.Enqueue(CreateNotification(newStatus, TrowlNotificationTypes.NewSpam));
+                        Notification n = CreateNotification(newStatus, TrowlNotificationTypes.NewSpam);
+                        lock (TweetNotificationQueue)
+                        {
+                            TweetNotificationQueue.Enqueue(n);
+                        }
                         TweetsNotified.Add(newStatus.OriginalTweetID, newStatus);
                     }
                     else
@@ -2666,7 +2678,11 @@ namespace Trowl
                         // unsilencing.
                         if (!miSilent.Checked || (sourceAccount.ShowMissedTweets && sourceAccount.ShowMissedTweetsUnsilence && (!sourceAccount.ShowOnlyMissedMentions || newStatus.InReplyTo == sourceAccount.Username)))
                         {
-                            TweetNotificationQueue.Enqueue(CreateNotification(newStatus, notifyType));
+                            Notification n = CreateNotification(newStatus, notifyType);
+                            lock (TweetNotificationQueue)
+                            {
+                                TweetNotificationQueue.Enqueue(n);
+                            }
                             TweetsNotified.Add(newStatus.OriginalTweetID, newStatus);
                         }
                     }
@@ -2729,7 +2745,8 @@ namespace Trowl
         private void btnLogin_Click(object sender, EventArgs e)
         {
             // These are static events, so every handler added here must be removed in
-            // miLogOff_Click. Otherwise a second login would deliver every status twice.
+            // miLogOff_Click, or below when the login fails. Otherwise a second login would
+            // deliver every status twice.
             TrowlTwitterAccount.AfterNewTweetReceived += new NewTweetEventHandler(TrowlTwitterAccount_AfterStatusReceived);
             TrowlTwitterAccount.AfterNewDmReceived += new NewDmEventHandler(TrowlTwitterAccount_AfterStatusReceived);
             TrowlTwitterAccount.AfterDeleteMessageReceived += new DeleteMessageEventHandler(TrowlTwitterAccount_AfterDeleteReceived);
@@ -2777,6 +2794,12 @@ namespace Trowl
             if (results == null)
             {
                 chkAutoLogin.Enabled = btnLogin.Enabled = btnManageAccounts.Enabled = true;
+
+                // The next attempt adds the handlers again.
+                TrowlTwitterAccount.AfterNewTweetReceived -= TrowlTwitterAccount_AfterStatusReceived;
+                TrowlTwitterAccount.AfterNewDmReceived -= TrowlTwitterAccount_AfterStatusReceived;
+                TrowlTwitterAccount.AfterDeleteMessageReceived -= TrowlTwitterAccount_AfterDeleteReceived;
+                TrowlTwitterAccount.AfterTwitterEventReceived -= TrowlTwitterAccount_AfterEventReceived;
 
                 if (lblStatus.ForeColor == System.Drawing.Color.Black)
                     lblStatus.Text = "Failed.";
@@ -2892,6 +2915,8 @@ namespace Trowl
                 {
                     if (ta.IsStreamActive)
                         ta.CloseUserStream();
+                    // The next login attaches it again.
+                    ta.AfterStreamError -= TrowlTwitterAccount_AfterStreamError;
                 }
 
                 // Aborting raises ThreadAbortException in the dispatch thread, which that thread
@@ -3239,6 +3264,8 @@ namespace Trowl
                 {
                     pnlAvatarLayout.Controls.Remove(cC);
                     ((PictureBox)cC).Image = null;
+                    if (cC.Tag is ToolTip)
+                        ((ToolTip)cC.Tag).Dispose();
                     cC.Dispose();
                 }
             }
@@ -3254,6 +3281,8 @@ namespace Trowl
 
                 ToolTip ttAccount = new ToolTip();
                 ttAccount.SetToolTip(pbAccount, "@" + TwitterAccount.Username);
+                // Kept with the picture, so the next rebuild disposes it too.
+                pbAccount.Tag = ttAccount;
 
                 if (TwitterAccount.AccountId > 0 && File.Exists(filePath))
                     pbAccount.ImageLocation = filePath;

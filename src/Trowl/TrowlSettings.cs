@@ -226,24 +226,25 @@ namespace Trowl {
             TrowlTwitterAccount ta = (TrowlTwitterAccount)e.Argument;
             FollowingCache fc = new FollowingCache();
             List<TwitterList> ListCache = new List<TwitterList>();
-            ArrayList CachedLists = new ArrayList();
+            // Both slots are there even when a cancel skips a fetch, which leaves its slot null.
+            ArrayList CachedLists = new ArrayList { null, null };
 
             if ( ServerFriendCache.TryGetValue( ta.Username, out fc ) && fc != null && !fc.IsExpired ) {
-                CachedLists.Add( fc.Friends );
+                CachedLists[0] = fc.Friends;
             }
             else if ( !bgRetrieveFriends.CancellationPending ) {
                 List<TwitterUser> friendlist = GetFullFriendList( ta );
                 // Distinct depends on TwitterUser's own equality.
-                CachedLists.Add( friendlist.Distinct().ToList() );
+                CachedLists[0] = friendlist.Distinct().ToList();
             }
 
             // The list cache has no expiry and lasts as long as this form instance.
             if ( ServerListCache.TryGetValue( ta.Username, out ListCache ) && ListCache != null ) {
-                CachedLists.Add( ListCache );
+                CachedLists[1] = ListCache;
             }
             else if ( !bgRetrieveFriends.CancellationPending ) {
                 List<TwitterList> saveLists = GetFullListList( ta );
-                CachedLists.Add( saveLists.Distinct().ToList() );
+                CachedLists[1] = saveLists.Distinct().ToList();
             }
 
             e.Result = CachedLists;

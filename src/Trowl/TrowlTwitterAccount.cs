@@ -521,7 +521,9 @@ namespace Trowl
         public new void CloseUserStream()
         {
             base.CloseUserStream();
-            bgWatchTwitterStream.CancelAsync();
+            // No watcher yet when the stream was never opened.
+            if (bgWatchTwitterStream != null)
+                bgWatchTwitterStream.CancelAsync();
         }
 
         private void bg_WatchMessageQueue(object sender, DoWorkEventArgs e)
@@ -639,7 +641,10 @@ namespace Trowl
                                         SourceTwitterAccount = this
                                     });
                                 }
-                                catch { }
+                                catch (Exception ex)
+                                {
+                                    TrowlLoad.WriteToLog("Stream Error: Could not handle tweet " + Tweet.id + "! " + ex.Message);
+                                }
                             }
                         }
                     }

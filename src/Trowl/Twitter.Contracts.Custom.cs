@@ -27,7 +27,7 @@ namespace Trowl
             {
                 // The same format string is used both ways, so a value read in round-trips; a
                 // string in any other shape makes ParseExact throw during deserialization.
-                return created_at_dt.ToString("ddd MMM dd HH:mm:ss zzz yyyy");
+                return created_at_dt.ToString("ddd MMM dd HH:mm:ss zzz yyyy", CultureInfo.InvariantCulture);
             }
             set
             {

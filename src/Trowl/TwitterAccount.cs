@@ -836,12 +836,13 @@ namespace Trowl
             // owns the returned bitmap, which is at most 200 pixels wide.
             System.Drawing.Bitmap maxImage = null;
             System.Drawing.Bitmap resized = null;
+            WebResponse oResp = null;
             try
             {
                 HttpWebRequest oReq = (HttpWebRequest)WebRequest.Create(url);
                 oReq.Timeout = 5000;
                 oReq.UserAgent = "Trowl/" + System.Windows.Forms.Application.ProductVersion;
-                WebResponse oResp = oReq.GetResponse();
+                oResp = oReq.GetResponse();
                 Stream s = oResp.GetResponseStream();
                 maxImage = new System.Drawing.Bitmap(s);
 
@@ -868,6 +869,12 @@ namespace Trowl
             catch (Exception e)
             {
                 TrowlLoad.WriteToLog("Unable to retrieve remote image: " + e.Message);
+            }
+            finally
+            {
+                // Also when the image could not be read, so the connection is given back.
+                if (oResp != null)
+                    oResp.Close();
             }
             return resized;
         }

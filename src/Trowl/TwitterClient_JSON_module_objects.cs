@@ -25,7 +25,7 @@ namespace Trowl
             {
                 // Written back in the same pattern, but zzz formats the offset with a colon, e.g.
                 // "+00:00".
-                return created_at_dt.ToString("ddd MMM dd HH:mm:ss zzz yyyy");
+                return created_at_dt.ToString("ddd MMM dd HH:mm:ss zzz yyyy", CultureInfo.InvariantCulture);
             }
             set
             {

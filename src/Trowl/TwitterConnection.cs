@@ -10,6 +10,7 @@ using System.IO;
 using System.Web;
 using System.Threading;
 using System.ComponentModel;
+using System.Globalization;
 
 namespace Trowl
 {
@@ -635,7 +636,7 @@ namespace Trowl
             // Coordinates are sent only when both fall inside the valid latitude and longitude
             // ranges. Callers can pass out-of-range values to send no location.
             if (latitude >= -90 && latitude <= 90 && longitude >= -180 && longitude <= 180)
-                tweetSendData = "lat=" + latitude + "&long=" + longitude + "&" + tweetSendData;
+                tweetSendData = "lat=" + latitude.ToString(CultureInfo.InvariantCulture) + "&long=" + longitude.ToString(CultureInfo.InvariantCulture) + "&" + tweetSendData;
             try
             {
                 String url = HttpProtocol;
@@ -840,7 +841,10 @@ namespace Trowl
                         // Stores the server ids as both cached and current values. Later local
                         // updates are compared against them, so an id the server already has is
                         // not sent again.
-                        TweetMarkerStatus.SetLastServerRetrieve(tweetMarkerLastRead);
+                        lock (typeof(TweetMarkerDetails))
+                        {
+                            TweetMarkerStatus.SetLastServerRetrieve(tweetMarkerLastRead);
+                        }
                     }
                     catch (Exception ex)
                     {

@@ -89,12 +89,11 @@ namespace Trowl
             try
             {
                 // The request blocks the UI thread until the service answers or fails.
-                WebResponse response = request.GetResponse();
-                StreamReader instream = new StreamReader(response.GetResponseStream());
-                sData = instream.ReadToEnd();
-                instream.Close();
-                instream.Dispose();
-                response.Close();
+                using (WebResponse response = request.GetResponse())
+                using (StreamReader instream = new StreamReader(response.GetResponseStream()))
+                {
+                    sData = instream.ReadToEnd();
+                }
             }
             catch
             {

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -38,7 +40,17 @@ namespace Trowl.Tests
 
                     location.Checked = true;
                     Gui.Private<TextBox>(compose, "txtTweet").Text = text;
-                    Assert.True(compose.SendTweet());
+                    // A locale with a decimal comma still sends the coordinates with a point.
+                    CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                    try
+                    {
+                        Assert.True(compose.SendTweet());
+                    }
+                    finally
+                    {
+                        Thread.CurrentThread.CurrentCulture = culture;
+                    }
                 });
                 UserStatus sent = TwitterStandIn.Account("bob", 102).GetFriendsTimeline(0).Single(s => s.Status == text);
                 Assert.Equal("52.37, 4.89", sent.PlaceName);
@@ -70,6 +82,29 @@ namespace Trowl.Tests
                 Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs('@'));
                 Assert.True(names.Visible);
                 Assert.Equal(new[] { "bob", "carol" }, names.Items.Cast<string>());
+
+                // A prefix left behind by Escape is not part of the next one.
+                TextBox text = Gui.Private<TextBox>(compose, "txtTweet");
+                Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs('b'));
+                Gui.Call(compose, "txtTweet_KeyDown", null, new KeyEventArgs(Keys.Escape));
+                text.Text = "@b @c";
+                text.SelectionStart = text.Text.Length;
+                Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs('@'));
+                Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs('c'));
+                Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs(' '));
+                Assert.Equal("@b @carol", text.Text);
+            });
+        }
+
+        [Fact]
+        public void DirectMessageTask_WithoutASourceTweet_OpensEmpty()
+        {
+            Gui.Run(() =>
+            {
+                using (TrowlLoad load = TwitterStandIn.Start(TwitterStandIn.Account("alice", 101, "bob")))
+                using (NewTweet compose = new NewTweet("DMESSAGE", null))
+                    Assert.Equal("", Gui.Private<TextBox>(compose, "txtTweet").Text);
+                Properties.Settings.Default.Reset();
             });
         }
 

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.Serialization.Json;
+using System.Text;
 using System.Threading;
 using Xunit;
 
@@ -12,6 +16,8 @@ namespace Trowl.Tests
         [Theory]
         [InlineData("Sun Jun 29 00:16:26 +0000 2008")]
         [InlineData("Sun Jun 29 00:16:26 UTC 2008")]
+        [InlineData("Sun, 29 Jun 2008 00:16:26 +0000")]
+        [InlineData("Sun Jun 29 00:16:26 2008 GMT")]
         public void ParseDateTime_ReadsTwittersDateForms(string date)
         {
             DateTime parsed = date.ParseDateTime().ToUniversalTime();
@@ -73,6 +79,28 @@ namespace Trowl.Tests
         }
 
         [Fact]
+        public void DequeueBlocking_WithTwoReaders_NeverGivesNullWithoutATimeout()
+        {
+            Queue<string> queue = new Queue<string>();
+            int nulls = 0;
+            Thread[] readers = Enumerable.Range(0, 2).Select(i => new Thread(() =>
+            {
+                string line;
+                while ((line = queue.DequeueBlocking()) != "end")
+                    if (line == null)
+                        Interlocked.Increment(ref nulls);
+            })).ToArray();
+            foreach (Thread reader in readers)
+                reader.Start();
+            for (int i = 0; i < 20000; i++)
+                queue.EnqueueNotify("line");
+            queue.EnqueueNotify("end");
+            queue.EnqueueNotify("end");
+            Assert.All(readers, reader => Assert.True(reader.Join(10000)));
+            Assert.Equal(0, nulls);
+        }
+
+        [Fact]
         public void DequeueBlocking_GivesNullAfterTheTimeout()
         {
             Queue<string> queue = new Queue<string>();
@@ -92,6 +120,30 @@ namespace Trowl.Tests
             Assert.Equal(2, ev.source.friends_count);
             Assert.Equal("alice", ev.target.screen_name);
             Assert.Equal("99", ev.target_object.id);
+        }
+
+        [Fact]
+        public void StatusAndMessageDates_RoundTripUnderAGermanCulture()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                foreach (Type contract in new[] { typeof(status), typeof(direct_message) })
+                {
+                    DataContractJsonSerializer json = new DataContractJsonSerializer(contract);
+                    object read = json.ReadObject(new MemoryStream(Encoding.UTF8.GetBytes("{\"created_at\":\"Wed Aug 27 13:08:45 +0000 2008\"}")));
+                    MemoryStream written = new MemoryStream();
+                    json.WriteObject(written, read);
+                    Assert.Contains("Wed Aug 27 13:08:45", Encoding.UTF8.GetString(written.ToArray()));
+                    written.Position = 0;
+                    json.ReadObject(written);
+                }
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

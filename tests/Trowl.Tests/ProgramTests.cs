@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using Trowl.Properties;
 using Xunit;
@@ -119,6 +120,39 @@ namespace Trowl.Tests
             {
                 Environment.SetEnvironmentVariable("GROWL_NOT_RUNNING", null);
             }
+        }
+
+        [Fact]
+        public void Login_AfterAFailedAttemptAndALogOff_AttachesEachHandlerOnce()
+        {
+            Gui.Run(() =>
+            {
+                TrowlLoad load = TwitterStandIn.Start(TwitterStandIn.Account("alice", 101, "bob"));
+                TrowlTwitterAccount alice = TrowlLoad.TwitterAccountList.Single();
+                IWebProxy proxy = WebRequest.DefaultWebProxy;
+                TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+                closed.Start();
+                WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", ((IPEndPoint)closed.LocalEndpoint).Port);
+                closed.Stop();
+                Gui.Call(load, "btnLogin_Click", null, EventArgs.Empty);
+                WebRequest.DefaultWebProxy = proxy;
+                Assert.True(Gui.Private<Button>(load, "btnLogin").Enabled);
+
+                TwitterStandIn.Login(load);
+                Gui.Call(load, "miLogOff_Click", null, EventArgs.Empty);
+                Assert.True(Gui.PumpUntil(() => !alice.IsStreamActive, 30000));
+                TwitterStandIn.Login(load);
+                try
+                {
+                    Delegate statuses = (Delegate)typeof(TrowlTwitterAccount).GetField("AfterNewTweetReceived", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                    Assert.Single(statuses.GetInvocationList(), handler => handler.Target == load);
+                    Assert.Single(Gui.Private<Delegate>(alice, "AfterStreamError").GetInvocationList());
+                }
+                finally
+                {
+                    TwitterStandIn.LogOff(load);
+                }
+            });
         }
 
         [Fact]

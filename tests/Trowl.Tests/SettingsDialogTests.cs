@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using Trowl.Properties;
@@ -108,6 +110,22 @@ namespace Trowl.Tests
                     Assert.Equal(new[] { "bob (Bob Example)", "carol (Carol Example)" }, members.Items.Cast<TwitterUser>().Select(u => u.ToString()));
                     Assert.Equal("2 members", Gui.Private<Label>(details, "lblStatus").Text);
                 }
+            });
+        }
+
+        [Fact]
+        public void FriendFetch_CancelledBeforeTheLists_LeavesTheDialogUsable()
+        {
+            WithSettings((load, settings) =>
+            {
+                // The friends come from the cache; the cancel skips the lists' fetch.
+                Gui.Private<IDictionary>(settings, "ServerListCache").Clear();
+                BackgroundWorker fetch = Gui.Private<BackgroundWorker>(settings, "bgRetrieveFriends");
+                fetch.CancelAsync();
+                DoWorkEventArgs work = new DoWorkEventArgs(TrowlLoad.TwitterAccountList.Single());
+                Gui.Call(settings, "bgRetrieveFriends_DoWork", fetch, work);
+                Gui.Call(settings, "bgRetrieveFriends_RunWorkerCompleted", fetch, new RunWorkerCompletedEventArgs(work.Result, null, false));
+                Assert.True(Gui.Private<Button>(settings, "btnSave").Enabled);
             });
         }
 

@@ -77,6 +77,8 @@ namespace Trowl.Tests
             TwitterConnection connection = TwitterStandIn.As("alice");
             connection.TokenSecret = "wrong";
             TrowlTwitterAccount account = new TrowlTwitterAccount(connection, "alice", 101, "");
+            // A stream that was never opened can be closed.
+            account.CloseUserStream();
             account.OpenUserStream();
             // The stream is refused at once, and the worker then waits 10 s before it tries again.
             Thread.Sleep(2000);

@@ -48,12 +48,14 @@ namespace System.Collections.Generic
 
             string message = null;
             // The count is checked again under the lock because another reader may take the item
-            // between waking and locking; the result is null when nothing is left or the wait
-            // timed out.
-            if (queue.Count > 0)
+            // between waking and locking; an untimed dequeue then waits again, and a timed one
+            // gives null when nothing is left or the wait timed out.
+            if (queue.Count > 0 || timeOutMilliseconds == -1)
             {
                 lock (collection.SyncRoot)
                 {
+                    while (queue.Count == 0 && timeOutMilliseconds == -1)
+                    { collection.SyncRoot.Wait(); }
                     if (queue.Count > 0)
                     { message = queue.Dequeue(); }
                 }
