@@ -841,9 +841,11 @@ namespace Trowl
             {
                 CancelButton = btnCancel;
                 lstUsernames.TopIndex = 0;
-                // However the list closed (Escape, a click, another "@"), the next one starts a
-                // new prefix.
+                // However the list closed (Escape, a click, another "@", a completion), the next
+                // one starts a new prefix and a new selection, so picking the same name again
+                // still raises SelectedIndexChanged.
                 typed = "";
+                lstUsernames.ClearSelected();
             }
         }
 

@@ -512,6 +512,9 @@ namespace Trowl
                 bgWatchTwitterStream.WorkerReportsProgress = true;
                 bgWatchTwitterStream.DoWork += new DoWorkEventHandler(bg_WatchMessageQueue);
             }
+            // As for the stream itself: a watcher still ending after CloseUserStream is waited for.
+            while (bgWatchTwitterStream.IsBusy && bgWatchTwitterStream.CancellationPending)
+                Application.DoEvents();
             if (!bgWatchTwitterStream.IsBusy)
             {
                 bgWatchTwitterStream.RunWorkerAsync();

@@ -341,8 +341,8 @@ namespace Trowl
             return TwitterConnection.TranslateJson<List<user>>(accounts);
         }
         /// <summary>
-        /// The worker is created once and reused. A call while it is busy is ignored, including its
-        /// allReplies value.
+        /// The worker is created once and reused. A call while it is running is ignored, including
+        /// its allReplies value; one while it is still ending after a close waits for it.
         /// </summary>
         public void OpenUserStream(bool allReplies)
         {
@@ -353,6 +353,10 @@ namespace Trowl
                 bgTwitterStream.WorkerSupportsCancellation = true;
                 bgTwitterStream.DoWork += new DoWorkEventHandler(bg_ReadTwitterStream);
             }
+            // A worker still ending after CloseUserStream (a log-off just before) would take no
+            // new start, so it is waited for, with messages pumped for its completion.
+            while (bgTwitterStream.IsBusy && bgTwitterStream.CancellationPending)
+                System.Windows.Forms.Application.DoEvents();
             if (!bgTwitterStream.IsBusy)
             {
                 bgTwitterStream.RunWorkerAsync(allReplies);

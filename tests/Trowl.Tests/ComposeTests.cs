@@ -93,6 +93,14 @@ namespace Trowl.Tests
                 Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs('c'));
                 Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs(' '));
                 Assert.Equal("@b @carol", text.Text);
+
+                // The same name again is completed too.
+                text.Text += " @c";
+                text.SelectionStart = text.Text.Length;
+                Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs('@'));
+                Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs('c'));
+                Gui.Call(compose, "txtTweet_KeyPress", null, new KeyPressEventArgs(' '));
+                Assert.Equal("@b @carol @carol", text.Text);
             });
         }
 

@@ -123,7 +123,7 @@ namespace Trowl.Tests
         }
 
         [Fact]
-        public void Login_AfterAFailedAttemptAndALogOff_AttachesEachHandlerOnce()
+        public void Login_AfterAFailedAttempt_AndRightAfterALogOff_StreamsWithEachHandlerOnce()
         {
             Gui.Run(() =>
             {
@@ -140,10 +140,14 @@ namespace Trowl.Tests
 
                 TwitterStandIn.Login(load);
                 Gui.Call(load, "miLogOff_Click", null, EventArgs.Empty);
-                Assert.True(Gui.PumpUntil(() => !alice.IsStreamActive, 30000));
                 TwitterStandIn.Login(load);
                 try
                 {
+                    // Still streaming once the workers of the first login have had time to end.
+                    Gui.PumpUntil(() => false, 6000);
+                    Assert.True(alice.IsStreamActive);
+                    Assert.True(Gui.Private<System.ComponentModel.BackgroundWorker>(alice, "bgWatchTwitterStream").IsBusy);
+
                     Delegate statuses = (Delegate)typeof(TrowlTwitterAccount).GetField("AfterNewTweetReceived", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
                     Assert.Single(statuses.GetInvocationList(), handler => handler.Target == load);
                     Assert.Single(Gui.Private<Delegate>(alice, "AfterStreamError").GetInvocationList());
