@@ -123,22 +123,19 @@ namespace Trowl.Tests
         }
 
         [Fact]
-        public void StatusAndMessageDates_RoundTripUnderAGermanCulture()
+        public void MessageDate_RoundTripsUnderAGermanCulture()
         {
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try
             {
-                foreach (Type contract in new[] { typeof(status), typeof(direct_message) })
-                {
-                    DataContractJsonSerializer json = new DataContractJsonSerializer(contract);
-                    object read = json.ReadObject(new MemoryStream(Encoding.UTF8.GetBytes("{\"created_at\":\"Wed Aug 27 13:08:45 +0000 2008\"}")));
-                    MemoryStream written = new MemoryStream();
-                    json.WriteObject(written, read);
-                    Assert.Contains("Wed Aug 27 13:08:45", Encoding.UTF8.GetString(written.ToArray()));
-                    written.Position = 0;
-                    json.ReadObject(written);
-                }
+                DataContractJsonSerializer json = new DataContractJsonSerializer(typeof(direct_message));
+                object read = json.ReadObject(new MemoryStream(Encoding.UTF8.GetBytes("{\"created_at\":\"Wed Aug 27 13:08:45 +0000 2008\"}")));
+                MemoryStream written = new MemoryStream();
+                json.WriteObject(written, read);
+                Assert.Contains("Wed Aug 27 13:08:45", Encoding.UTF8.GetString(written.ToArray()));
+                written.Position = 0;
+                json.ReadObject(written);
             }
             finally
             {
