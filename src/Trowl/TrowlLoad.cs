@@ -2072,8 +2072,13 @@ namespace Trowl
             }
             xml += "</accounts>";
 
-            Properties.Settings.Default.account_data = xml;
-            Properties.Settings.Default.Save();
+            // The stream handlers of several accounts save on their own threads; two Saves at once
+            // leave the settings file empty.
+            lock (Properties.Settings.Default)
+            {
+                Properties.Settings.Default.account_data = xml;
+                Properties.Settings.Default.Save();
+            }
         }
 
         // Read friend list

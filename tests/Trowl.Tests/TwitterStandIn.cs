@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -111,6 +112,9 @@ namespace Trowl.Tests
         public static void LogOff(TrowlLoad load)
         {
             Gui.Call(load, "miLogOff_Click", null, EventArgs.Empty);
+            // The stream workers end a little later; until then they would take the next test's
+            // tweets too.
+            Gui.PumpUntil(() => TrowlLoad.TwitterAccountList.All(a => !a.IsStreamActive && !(Gui.Private<BackgroundWorker>(a, "bgWatchTwitterStream") ?? new BackgroundWorker()).IsBusy), 30000);
             load.Dispose();
             Settings.Default.Reset();
         }
