@@ -892,15 +892,15 @@ namespace Trowl
         /// advances TweetMarker, and handles reply, retweet and DM actions. After that it restarts
         /// dispatch.
         /// </summary>
-        private void growl_NotificationCallback(Response response, CallbackData callbackContext, object state)
+        private void growl_NotificationCallback(Response response, CallbackData callbackData, object state)
         {
-            if (callbackContext != null)
+            if (callbackData != null)
             {
                 UserStatus TwitterInfo = null;
                 // The callback ID is the notification ID, which CreateNotification set to the
-                // original tweet ID. Removing the entry here means AddStausesToQueue would accept
+                // original tweet ID. Removing the entry here means AddStatusesToQueue would accept
                 // that ID again later.
-                Int64 uniqueID = Convert.ToInt64(callbackContext.NotificationID);
+                Int64 uniqueID = Convert.ToInt64(callbackData.NotificationID);
                 
                 lock (TweetsNotified)
                 {
@@ -952,7 +952,7 @@ namespace Trowl
                         }
                     }
 
-                    if (callbackContext.Result == CallbackResult.CLICK)
+                    if (callbackData.Result == CallbackResult.CLICK)
                     {
                         if (response.CustomTextAttributes.ContainsKey("Response"))
                         {
@@ -963,8 +963,8 @@ namespace Trowl
                                 // can start a plain new tweet instead or cancel.
                                 if (TweetsBlacklisted.Contains(TwitterInfo.TweetID))
                                 {
-                                    DialogResult djr = MessageBox.Show("Sorry, this tweet was deleted by the original author, and cannot be replied to.\nWould you still like to send a tweet?", "Status Deleted", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
-                                    if (djr == DialogResult.Yes)
+                                    DialogResult dr = MessageBox.Show("Sorry, this tweet was deleted by the original author, and cannot be replied to.\nWould you still like to send a tweet?", "Status Deleted", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
+                                    if (dr == DialogResult.Yes)
                                     {
                                         // Default to new Tweet
                                         result = TrowlNotificationTypes.NewTweet;
@@ -1046,7 +1046,7 @@ namespace Trowl
         /// their own FIFO queue. All other statuses go to the priority queue ordered by
         /// NotificationDateComparer.
         /// </summary>
-        private void AddStausesToQueue(List<UserStatus> newStatuses, String type)
+        private void AddStatusesToQueue(List<UserStatus> newStatuses, String type)
         {
             foreach (UserStatus ti in newStatuses)
             {
@@ -1773,15 +1773,15 @@ namespace Trowl
                 List<UserStatus> listTimeline = ta.GetListStatuses(tl);
                 if (listTimeline != null)
                 {
-                    List<UserStatus> listStatues = GetStatusParseQuery(listTimeline, ta);
-                    if (listStatues.Count() > 0)
+                    List<UserStatus> listStatuses = GetStatusParseQuery(listTimeline, ta);
+                    if (listStatuses.Count() > 0)
                     {
                         if (tl.LastTweetId > 0)
                         {
-                            resultStatus = resultStatus.Union(listStatues, new UserStatusComparer()).ToList();
+                            resultStatus = resultStatus.Union(listStatuses, new UserStatusComparer()).ToList();
                         }
 
-                        UserStatus maxListStatus = listStatues.Max();
+                        UserStatus maxListStatus = listStatuses.Max();
                         newListIdCutoffs.Add(tl, maxListStatus.TweetID);
                     }
                     else if (tl.LastTweetId == 0)
@@ -2242,7 +2242,7 @@ namespace Trowl
                                 if (listNode.Name == "List")
                                 {
                                     Int64 id = 0, lastid = 0;
-                                    string name = string.Empty, fullname = string.Empty, description = string.Empty, account1 = string.Empty;
+                                    string name = string.Empty, fullname = string.Empty, description = string.Empty, listAccount = string.Empty;
                                     foreach (XmlElement value in listNode.ChildNodes)
                                     {
                                         if (value.Name == "Id")
@@ -2263,7 +2263,7 @@ namespace Trowl
                                         }
                                         else if (value.Name == "Account")
                                         {
-                                            account1 = value.InnerText;
+                                            listAccount = value.InnerText;
                                         }
                                         else if (value.Name == "LastTweetId")
                                         {
@@ -2274,9 +2274,9 @@ namespace Trowl
                                     // A list needs a positive ID, a full name and an owning
                                     // account. Name and description are HTML-decoded, while the
                                     // full name is stored as read.
-                                    if (id > 0 && fullname != string.Empty && account1 != string.Empty)
+                                    if (id > 0 && fullname != string.Empty && listAccount != string.Empty)
                                     {
-                                        TwitterList tl = new TwitterList(id, name, fullname, description, account1, lastid);
+                                        TwitterList tl = new TwitterList(id, name, fullname, description, listAccount, lastid);
                                         includedLists.Add(tl);
                                     }
                                 }
@@ -2558,7 +2558,7 @@ namespace Trowl
                 if (allUserResults.Count > 0)
                 {
                     allUserResults.Sort(UserStatus.CompareByDate);
-                    AddStausesToQueue(allUserResults, TrowlNotificationTypes.NewTweet);
+                    AddStatusesToQueue(allUserResults, TrowlNotificationTypes.NewTweet);
                 }
             }
 
@@ -2586,7 +2586,7 @@ namespace Trowl
                 if (allSearchResults.Count > 0)
                 {
                     allSearchResults.Sort(UserStatus.CompareByDate);
-                    AddStausesToQueue(allSearchResults, TrowlNotificationTypes.SearchTweet);
+                    AddStatusesToQueue(allSearchResults, TrowlNotificationTypes.SearchTweet);
                 }
             }
 
@@ -2637,7 +2637,7 @@ namespace Trowl
 
                 SaveAccountSettings();
 
-                AddStausesToQueue(statuses, TrowlNotificationTypes.NewTweet);
+                AddStatusesToQueue(statuses, TrowlNotificationTypes.NewTweet);
                 SendPendingNotifications();
             }
             catch (Exception ex)
@@ -2839,7 +2839,7 @@ namespace Trowl
             }
 
             // The login pass is queued as "While You Were Gone" notifications, not as new tweets.
-            AddStausesToQueue(results, TrowlNotificationTypes.MissedTweet);
+            AddStatusesToQueue(results, TrowlNotificationTypes.MissedTweet);
 
             if (TweetNotificationQueue.Count > 0)
                 SendPendingNotifications();
@@ -3131,7 +3131,7 @@ namespace Trowl
                 }    
                 if (results != null)
                 {
-                    AddStausesToQueue(results, TrowlNotificationTypes.MissedTweet);
+                    AddStatusesToQueue(results, TrowlNotificationTypes.MissedTweet);
                 }
 
                 if (TweetNotificationQueue.Count > 0)

@@ -210,7 +210,7 @@ namespace Trowl
 
             if (ShowRetweets == true)
             {
-                var retweetedRecentStatusTimes = from e in document.Root.Descendants()
+                var retweetedStatii = from e in document.Root.Descendants()
                                                  where e.Element("user") != null && e.Element("retweeted_status") != null
                                                  let hashtags = e.Element("retweeted_status").Element("entities").Element("hashtags").Descendants("hashtag")
                                                  let mentions = e.Element("retweeted_status").Element("entities").Element("user_mentions").Descendants("user_mention")
@@ -264,7 +264,7 @@ namespace Trowl
                                                      }).ToList()
                                                  };
 
-                userStatii = userStatii.Union(retweetedRecentStatusTimes);
+                userStatii = userStatii.Union(retweetedStatii);
             }
             return userStatii.ToList();
         }

@@ -554,7 +554,7 @@ namespace Trowl
 
         public List<status> GetListStatuses(TwitterList list)
         {
-            string json = twitter.GetListStauses(list);
+            string json = twitter.GetListStatuses(list);
             return TwitterConnection.TranslateJson<List<status>>(json);
         }
 

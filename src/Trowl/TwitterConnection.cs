@@ -222,7 +222,7 @@ namespace Trowl
             if (DateTime.Now > TwitterConfig.LastUpdated.AddDays(1))
             {
                 string url = HttpProtocol + "api.twitter.com/1.1/help/configuration.json";
-                string jsonFeed = SendOauthGetRequest(url);
+                string jsonFeed = SendOauthRequest(url);
                 if (jsonFeed != null)
                 {
                     configuration data = TranslateJson<configuration>(jsonFeed);
@@ -278,7 +278,7 @@ namespace Trowl
                 {
                     if (!RateLimit.IsCurrent)
                     {
-                        string jsonFeed = SendOauthGetRequest(url);
+                        string jsonFeed = SendOauthRequest(url);
                         if (jsonFeed != null)
                         {
                             rate_limit_details limit = TranslateJson<rate_limit_details>(jsonFeed);
@@ -351,7 +351,7 @@ namespace Trowl
         /// <summary>
         /// The HTTP method follows postData: null means GET, any value, even empty, means POST.
         /// </summary>
-        private String SendOauthGetRequest(String url, String postData = null)
+        private String SendOauthRequest(String url, String postData = null)
         {
             string response = null;
 
@@ -414,7 +414,7 @@ namespace Trowl
             if (RateLimit.IsOverLimit)
                 return null;
             else
-                return SendOauthGetRequest(url, postData);
+                return SendOauthRequest(url, postData);
         }
 
         /// <summary>
@@ -488,7 +488,7 @@ namespace Trowl
             return GetJsonFeed(url);
         }
 
-        public string GetListStauses(TwitterList list)
+        public string GetListStatuses(TwitterList list)
         {
             String url;
             if (list.LastTweetId == 0)
@@ -581,7 +581,7 @@ namespace Trowl
                 searchUrl = searchUrl + "&q=" + HttpUtility.UrlEncode(query.QueryString) + "&since_id=" + query.LastId;
                 try
                 {
-                    jsonResults = SendOauthGetRequest(searchUrl);
+                    jsonResults = SendOauthRequest(searchUrl);
                 }
                 catch (WebException ex)
                 {
@@ -604,7 +604,7 @@ namespace Trowl
             if (CachedTrends == null || DateTime.Now.Subtract(CachedTrends.CurrentAsOf.ToLocalTime()).TotalMinutes > 5)
             {
                 string searchUrl = "https://api.twitter.com/1.1/trends/place.json?id=1";
-                string jsonResults = SendOauthGetRequest(searchUrl);
+                string jsonResults = SendOauthRequest(searchUrl);
                 List<trends_list> results = TranslateJson<List<trends_list>>(jsonResults);
                 // First() throws when the list is empty. During a metadata check that exception is
                 // absorbed by CheckTwitterMetadata.
@@ -1017,13 +1017,13 @@ namespace Trowl
             /// </summary>
             private string MarkUpdated(string collectionName)
             {
-                long cachedId = updateIds[collectionName];
+                long updateId = updateIds[collectionName];
                 Hashtable ht = new Hashtable();
                 Hashtable htSub = new Hashtable();
-                htSub.Add("id", cachedId);
+                htSub.Add("id", updateId);
                 ht.Add(collectionName, htSub);
                 string jsonstring = Procurios.Public.JSON.JsonEncode(ht);
-                currentIds[collectionName] = cachedId;
+                currentIds[collectionName] = updateId;
                 return jsonstring;
             }
 
@@ -1038,11 +1038,11 @@ namespace Trowl
                     Hashtable htBig = new Hashtable();
                     foreach (string collectionName in collectionNames)
                     {
-                        long cachedId = updateIds[collectionName];
+                        long updateId = updateIds[collectionName];
                         Hashtable htSub = new Hashtable();
-                        htSub.Add("id", cachedId);
+                        htSub.Add("id", updateId);
                         htBig.Add(collectionName, htSub);
-                        currentIds[collectionName] = cachedId;
+                        currentIds[collectionName] = updateId;
                     }
                     string jsonstring = Procurios.Public.JSON.JsonEncode(htBig);
                     return jsonstring;

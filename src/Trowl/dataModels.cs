@@ -17,39 +17,39 @@ namespace Trowl
         {
             try
             {
-                Notification nortas = (Notification)x;
-                Notification neaahs = (Notification)y;
+                Notification notificationX = (Notification)x;
+                Notification notificationY = (Notification)y;
 
                 // Nulls sort after every real notification, and two nulls compare equal.
-                if (nortas == null)
+                if (notificationX == null)
                 {
-                    if (neaahs == null) { return 0; }
+                    if (notificationY == null) { return 0; }
                     return 1;
                 }
-                if (neaahs == null) { return -1; } //dont have anything to compare, just retaining the status is returned.
+                if (notificationY == null) { return -1; } //dont have anything to compare, just retaining the status is returned.
 
-                DateTime dtNortas;
-                DateTime dtNeaahs;
+                DateTime dtX;
+                DateTime dtY;
 
                 // Both sides must hold a parseable time; if either lacks one, both fall back to ID
                 // order so the pair is compared on one scale.
-                if (nortas.CustomTextAttributes != null && nortas.CustomTextAttributes["ACTUALTIME"] != null 
-                    && neaahs.CustomTextAttributes != null && neaahs.CustomTextAttributes["ACTUALTIME"] != null
-                    && DateTime.TryParse(nortas.CustomTextAttributes["ACTUALTIME"], out dtNortas) && DateTime.TryParse(neaahs.CustomTextAttributes["ACTUALTIME"], out dtNeaahs)
+                if (notificationX.CustomTextAttributes != null && notificationX.CustomTextAttributes["ACTUALTIME"] != null 
+                    && notificationY.CustomTextAttributes != null && notificationY.CustomTextAttributes["ACTUALTIME"] != null
+                    && DateTime.TryParse(notificationX.CustomTextAttributes["ACTUALTIME"], out dtX) && DateTime.TryParse(notificationY.CustomTextAttributes["ACTUALTIME"], out dtY)
                  )
                 {
                     // Inverted on purpose: the earlier time returns 1 so it sorts later, giving
                     // descending order.
-                    if (dtNortas < dtNeaahs) { return 1; }
-                    if (dtNortas > dtNeaahs) { return -1; }
+                    if (dtX < dtY) { return 1; }
+                    if (dtX > dtY) { return -1; }
                     return 0;
                 }
 
                 //either there is a null or the frigging atomizer is not even set for us to get the intellegent sort worked.
-                if (Convert.ToInt64(nortas.ID) < Convert.ToInt64(neaahs.ID)) {return 1;}
+                if (Convert.ToInt64(notificationX.ID) < Convert.ToInt64(notificationY.ID)) {return 1;}
                 // ID must convert to a 64-bit integer; a non-numeric ID throws and comes out as
                 // the ArgumentException below.
-                if (Convert.ToInt64(nortas.ID) > Convert.ToInt64(neaahs.ID)) { return -1; }
+                if (Convert.ToInt64(notificationX.ID) > Convert.ToInt64(notificationY.ID)) { return -1; }
                 return 0;
             }
             catch
