@@ -818,8 +818,7 @@ namespace Trowl
         {
             get
             {
-                String Version = Application.ProductVersion.Substring(0, Application.ProductVersion.LastIndexOf("."));
-                return Version;
+                return Application.ProductVersion.Substring(0, Application.ProductVersion.LastIndexOf("."));
             }
         }
 

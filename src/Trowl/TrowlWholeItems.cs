@@ -680,9 +680,7 @@ namespace Trowl
                 if (Object.ReferenceEquals(tweet, null)) return 0;
 
                 //Calculate the hash code for the tweet. 
-                int hashIDS = tweet.TweetID.GetHashCode();
-
-                return hashIDS;
+                return tweet.TweetID.GetHashCode();
             }
         #endregion
     }

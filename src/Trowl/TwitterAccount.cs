@@ -457,8 +457,7 @@ namespace Trowl
                         // This block also runs when the inner loop exits through cancellation, so
                         // cancelling still logs and closes the connection. The waits end early
                         // once cancellation is requested.
-                        String strLog = "USER STREAM ERROR: " + strErr;
-                        TrowlLoad.WriteToLog(strLog);
+                        TrowlLoad.WriteToLog("USER STREAM ERROR: " + strErr);
                         // The pause is set only when someone listens for AfterStreamError. It is
                         // set before the event is raised, so handlers already see IsStreamPaused
                         // as true.

@@ -522,7 +522,7 @@ namespace Trowl
             String postData = "screen_name=" + screenName;
             try
             {
-                string response = oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, postData);
+                oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, postData);
             }
             catch (WebException ex)
             {
@@ -536,7 +536,7 @@ namespace Trowl
             String postData = "screen_name=" + screenName;
             try
             {
-                string response = oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, postData);
+                oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, postData);
             }
             catch (WebException ex)
             {
@@ -550,7 +550,7 @@ namespace Trowl
             String postData = "screen_name=" + screenName;
             try
             {
-                string response = oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, postData);
+                oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, postData);
             }
             catch (WebException ex)
             {
@@ -644,7 +644,7 @@ namespace Trowl
                     url += "api.twitter.com/1.1/statuses/update_with_media.json";
                 else
                     url += "api.twitter.com/1.1/statuses/update.json";
-                string response = oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, tweetSendData + HttpUtility.UrlEncode(tweet), mediaFiles);
+                oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, tweetSendData + HttpUtility.UrlEncode(tweet), mediaFiles);
             }
             catch (WebException ex)
             {
@@ -657,7 +657,7 @@ namespace Trowl
             String url = HttpProtocol + "api.twitter.com/1.1/statuses/retweet/" + tweetStatusId.ToString() + ".json";
             try
             {
-                string response = oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, String.Empty);
+                oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, String.Empty);
             }
             catch (WebException ex)
             {
@@ -667,42 +667,32 @@ namespace Trowl
 
         public String RetrieveFriends(String cursor)
         {
-            string jsonResults;
             String url = HttpProtocol + "api.twitter.com/1.1/friends/list.json?cursor=" + cursor;
-            jsonResults = GetJsonFeed(url);
-            return jsonResults;
+            return GetJsonFeed(url);
         }
 
         public String RetrieveFriendIds(String cursor)
         {
-            string jsonResults;
             String url = HttpProtocol + "api.twitter.com/1.1/friends/ids.json?cursor=" + cursor;
-            jsonResults = GetJsonFeed(url);
-            return jsonResults;
+            return GetJsonFeed(url);
         }
 
         public String RetrieveLists(String cursor)
         {
-            string jsonResults;
             String url = HttpProtocol + "api.twitter.com/1.1/lists/ownerships.json?cursor=" + cursor;
-            jsonResults = GetJsonFeed(url);
-            return jsonResults;
+            return GetJsonFeed(url);
         }
 
         public String RetrieveSubscribedLists(String cursor)
         {
-            string jsonResults;
             String url = HttpProtocol + "api.twitter.com/1.1/lists/subscriptions.json?cursor=" + cursor;
-            jsonResults = GetJsonFeed(url);
-            return jsonResults;
+            return GetJsonFeed(url);
         }
 
         public String RetrieveListMembers(TwitterList list, String cursor)
         {
-            string jsonResults;
             String url = HttpProtocol + "api.twitter.com/1.1/lists/members.json?list_id=" + list.Id + "&cursor=" + cursor;
-            jsonResults = GetJsonFeed(url);
-            return jsonResults;
+            return GetJsonFeed(url);
         }
 
         /// <summary>
@@ -740,11 +730,9 @@ namespace Trowl
                             {
                                 String xmlData = errorStream.ReadToEnd();
                                 XDocument xDoc = XDocument.Parse(xmlData);
-                                string temp;
-                                foreach (XElement tweetStatus in xDoc.Root.Descendants("error"))
+                                foreach (XElement errorElement in xDoc.Root.Descendants("error"))
                                 {
-                                    temp=(string)tweetStatus;
-                                    errorDesc = temp;
+                                    errorDesc = (string)errorElement;
                                 }
                             }
                             catch { }
@@ -774,7 +762,7 @@ namespace Trowl
             String url = HttpProtocol + "api.twitter.com/1.1/direct_messages/destroy.json";
             try
             {
-                string response = oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, "id=" + dmId);
+                oauthTwitter.oAuthWebRequest(oAuth.oAuthTwitter.Method.POST, url, "id=" + dmId);
                 return true;
             }
             catch (WebException ex)
@@ -1044,8 +1032,7 @@ namespace Trowl
                         htBig.Add(collectionName, htSub);
                         currentIds[collectionName] = updateId;
                     }
-                    string jsonstring = Procurios.Public.JSON.JsonEncode(htBig);
-                    return jsonstring;
+                    return Procurios.Public.JSON.JsonEncode(htBig);
                 }
                 return string.Empty;
             }

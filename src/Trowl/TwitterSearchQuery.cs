@@ -60,7 +60,7 @@ namespace Trowl
             if (minute_delay < 60)
                 minute_delay += 10;
 
-            next_check = DateTime.Now.AddMinutes((double)minute_delay);
+            next_check = DateTime.Now.AddMinutes(minute_delay);
         }
 
         public void ResetDelay()
