@@ -550,8 +550,8 @@ namespace Trowl {
                 e.Graphics.DrawString( ((TrowlTwitterAccount)lstAccounts.Items[e.Index]).Username, stringFont, Brushes.Black, e.Bounds.Left + 50, e.Bounds.Top + 13 );
 
                 // misc
-                icon.Dispose();
                 // A Bitmap loaded from a file keeps that file locked until it is disposed.
+                icon.Dispose();
                 stringFont.Dispose();
             }
             catch ( Exception ex ) {
@@ -1276,9 +1276,9 @@ namespace Trowl {
                 case Keys.OemMinus: retVal = '-'; break;
                 case Keys.OemQuestion:
                 case Keys.Divide: retVal = '/'; break;
-                case Keys.LButton | Keys.RButton | Keys.MButton | Keys.Back | Keys.ShiftKey | Keys.Space | Keys.F17 | Keys.Shift: retVal = '?'; break;
+                case Keys.OemQuestion | Keys.Shift: retVal = '?'; break;
                 default:
-                    if ( 96 <= (int)keyData && (int)keyData <= 105 )
+                    if ( Keys.NumPad0 <= keyData && keyData <= Keys.NumPad9 )
                         retVal = (char)(keyData - 48);
                     else
                         retVal = (char)keyData;
