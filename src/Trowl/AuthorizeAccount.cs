@@ -38,7 +38,7 @@ namespace Trowl
             private long Id;
         #endregion
 
-        #region RegionName
+        #region Form Designer
             protected override void Dispose(bool disposing)
             {
                 if (disposing && (components != null))

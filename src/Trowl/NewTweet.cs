@@ -781,7 +781,7 @@ namespace Trowl
                 }
             }
 
-            // letters or numbers (which is TwitterID())
+            // letters, digits or underscore (the characters of a Twitter username)
             else if (char.IsLetterOrDigit(e.KeyChar) || e.KeyChar == '_')
             {
                 // Prefix letters are collected only while the list is open.

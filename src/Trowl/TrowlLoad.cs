@@ -1884,8 +1884,8 @@ namespace Trowl
 
         private void SendNotification(Notification n, String notificationType)
         {
-            // The notification ID travels as callback data so growl_NotificationCallback can find
-            // the TweetsNotified entry. Only the search count is raised here; the tweet count is
+            // The callback context makes Growl report back to growl_NotificationCallback, which finds
+            // the TweetsNotified entry by the notification ID. Only the search count is raised here; the tweet count is
             // raised by the dispatch loop once Growl acknowledges.
             CallbackContext cc = new CallbackContext("string", n.ID);
             GrowlConnection.Notify(n, cc);
@@ -2060,7 +2060,7 @@ namespace Trowl
             return friends;
         }
 
-        // Save friend list
+        // Save account settings
         private void SaveAccountSettings()
         {
             // Each GenerateXml fragment must be readable back by ReadAccountSettings.
@@ -2080,7 +2080,7 @@ namespace Trowl
             }
         }
 
-        // Read friend list
+        // Read account settings
         private List<TrowlTwitterAccount> ReadAccountSettings()
         {
             // An account missing its username, token or secret is dropped. Any parse error shows a
