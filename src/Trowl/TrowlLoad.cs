@@ -1070,12 +1070,7 @@ namespace Trowl
                             else if (notifyType == TrowlNotificationTypes.NewTweet && Properties.Settings.Default.multi_account_new_tweet)
                                 notifyType = TrowlNotificationTypes.NewTweet + ti.SourceAccount;
 
-                            // The dispatch thread dequeues under the queue's own lock.
-                            Notification n = CreateNotification(ti, notifyType);
-                            lock (TweetNotificationQueue)
-                            {
-                                TweetNotificationQueue.Enqueue(n);
-                            }
+                            EnqueueTweetNotification(ti, notifyType);
                         }
 
                         TweetsNotified.Add(ti.OriginalTweetID, ti);
@@ -1146,6 +1141,19 @@ namespace Trowl
             return true;
         }
         
+        /// <summary>
+        /// The notification is built before the lock is taken, so fetching its avatar never holds
+        /// up the dispatch thread, which dequeues under the queue's own lock.
+        /// </summary>
+        private void EnqueueTweetNotification(UserStatus TwitterInfo, string notifyName)
+        {
+            Notification n = CreateNotification(TwitterInfo, notifyName);
+            lock (TweetNotificationQueue)
+            {
+                TweetNotificationQueue.Enqueue(n);
+            }
+        }
+
         private Notification CreateNotification(UserStatus TwitterInfo, string notifyName)
         {
             bool isRetweet = false;
@@ -1884,9 +1892,9 @@ namespace Trowl
 
         private void SendNotification(Notification n, String notificationType)
         {
-            // The callback context makes Growl report back to growl_NotificationCallback, which finds
-            // the TweetsNotified entry by the notification ID. Only the search count is raised here; the tweet count is
-            // raised by the dispatch loop once Growl acknowledges.
+            // The callback context makes Growl report back to growl_NotificationCallback, which
+            // finds the TweetsNotified entry by the notification ID. Only the search count is raised
+            // here; the tweet count is raised by the dispatch loop once Growl acknowledges.
             CallbackContext cc = new CallbackContext("string", n.ID);
             GrowlConnection.Notify(n, cc);
 
@@ -2663,11 +2671,7 @@ namespace Trowl
                 {
                     if (FlagAsSpam(newStatus))
                     {
-                        Notification n = CreateNotification(newStatus, TrowlNotificationTypes.NewSpam);
-                        lock (TweetNotificationQueue)
-                        {
-                            TweetNotificationQueue.Enqueue(n);
-                        }
+                        EnqueueTweetNotification(newStatus, TrowlNotificationTypes.NewSpam);
                         TweetsNotified.Add(newStatus.OriginalTweetID, newStatus);
                     }
                     else
@@ -2682,11 +2686,7 @@ namespace Trowl
                         // unsilencing.
                         if (!miSilent.Checked || (sourceAccount.ShowMissedTweets && sourceAccount.ShowMissedTweetsUnsilence && (!sourceAccount.ShowOnlyMissedMentions || newStatus.InReplyTo == sourceAccount.Username)))
                         {
-                            Notification n = CreateNotification(newStatus, notifyType);
-                            lock (TweetNotificationQueue)
-                            {
-                                TweetNotificationQueue.Enqueue(n);
-                            }
+                            EnqueueTweetNotification(newStatus, notifyType);
                             TweetsNotified.Add(newStatus.OriginalTweetID, newStatus);
                         }
                     }
